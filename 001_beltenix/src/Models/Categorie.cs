@@ -1,0 +1,7 @@
+namespace beltenix.Models
+{
+    public class Categorie
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace beltenix.Models.Users
+{
+    using System;
+
+    /// <summary>
+    /// Class for getting user birthday
+    /// </summary>
+    public class UserBithday
+    {
+        /// <summary>
+        /// Gets or sets user birthday date
+        /// </summary>
+        public DateTime Date { get; set; }
+    }
+}

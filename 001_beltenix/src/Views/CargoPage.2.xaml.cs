@@ -1,0 +1,10 @@
+#pragma warning disable CA1416
+
+using SlideOverKit;
+
+namespace beltenix.Views
+{
+    public partial class CargoPage : MenuContainerPage
+    {
+    }
+}

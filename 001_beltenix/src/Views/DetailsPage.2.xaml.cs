@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using Expandable;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace beltenix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DetailsPage : BaseContentPage
+    {
+
+        public DetailsPage()
+        {
+            InitializeComponent();
+
+        }
+
+        /// <summary>
+        /// Wired to StatusChanged of DeliveryTypesExpandableView and ServicesExpandableView only;
+        /// the other sections have no handler, so their arrows never turn.
+        /// </summary>
+        private async void OnExpandableViewStatusChanged(object sender, StatusChangedEventArgs e)
+        {
+            if (sender.Equals(ServicesExpandableView))
+            {
+                if (e.Status == ExpandStatus.Collapsing)
+                {
+                    // Hides the divider below the services section while that section is closed.
+                    FilesBoxView.IsVisible = false;
+                }
+                else if (e.Status == ExpandStatus.Expanding)
+                {
+                    FilesBoxView.IsVisible = true;
+                }
+            }
+
+            if (sender is ExpandableView expandableViewSender)
+            {
+                if (expandableViewSender.PrimaryView is StackLayout expandableViewSenderStackLayout)
+                {
+                    // Takes the first Image in the header row, so an Image added before the arrow
+                    // would be rotated instead.
+                    if (expandableViewSenderStackLayout.Children.FirstOrDefault(x => x.GetType() == typeof(Image)) is View expandableViewSenderImage)
+                    {
+                        int double_value = -1;
+
+                        switch (e.Status)
+                        {
+                            case ExpandStatus.Collapsing:
+                                double_value = 180;
+                                break;
+                            case ExpandStatus.Expanding:
+                                double_value = 0;
+                                break;
+                            default:
+                                // Statuses other than Collapsing and Expanding leave the arrow
+                                // where it is.
+                                return;
+                        }
+
+                        // Angles are absolute, so Collapsing turns the arrow to 180 and Expanding
+                        // turns it back to 0.
+                        await expandableViewSenderImage.RotateTo(double_value, 250, Easing.Linear);
+                    }
+                }
+            }
+        }
+    }
+}
