@@ -89,7 +89,7 @@ namespace beltenix.Services
                 var headers =
                     new Dictionary<string, string> { { "BPMCSRF", csrfToken }, { "Accept", "application/json;odata=verbose" }, { "MaxDataServiceVersion", "2.0" } };
 
-                var request = new { SxKey = newPassword };
+                var request = new { SxTrackPass = newPassword };
 
                 await restService.PutAsync(requestUri, request, headers);
 

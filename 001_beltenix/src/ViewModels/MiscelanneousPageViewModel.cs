@@ -115,7 +115,7 @@ namespace beltenix.ViewModels
                 catch (Exception)
                 {
                 }
-                Application.Current.MainPage.Navigation.PushAsync(new AuthPage());
+                Application.Current.MainPage = new NavigationPage(new AuthPage());
             }
         }
     }

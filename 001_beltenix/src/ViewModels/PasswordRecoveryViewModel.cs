@@ -132,16 +132,16 @@ namespace beltenix.ViewModels
                     }
                     else
                     {
-                        // The first label flags a mismatch, and the second flags a password that
-                        // fails the full password pattern. A null password is checked as an empty
+                        // The repeat label flags a mismatch, and the password label flags a password
+                        // that fails the full password pattern. A null password is checked as an empty
                         // string so Regex.IsMatch does not throw.
-                        IsPasswordErrorLabelVisible = NewPassword != RepeatNewPassword;
-                        IsRepeatPasswordErrorLabelVisible = !Regex.IsMatch(NewPassword ?? string.Empty, Constants.PasswordRegExpressionFull);
+                        IsRepeatPasswordErrorLabelVisible = NewPassword != RepeatNewPassword;
+                        IsPasswordErrorLabelVisible = !Regex.IsMatch(NewPassword ?? string.Empty, Constants.PasswordRegExpressionFull);
                         // The mismatch label is hidden again after five seconds, while Seconds
                         // counts down. The pattern label stays until the next attempt.
                         StartTimer(5, OnCountdownTicked, () =>
                         {
-                            IsPasswordErrorLabelVisible = false;
+                            IsRepeatPasswordErrorLabelVisible = false;
                         });
                     }
                     break;

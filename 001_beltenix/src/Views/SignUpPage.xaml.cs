@@ -17,7 +17,6 @@ namespace beltenix.Views
 	public partial class SignUpPage : ContentPage
 	{
         Guid Id;
-        bool isRegistered = true;
 		public SignUpPage ()
 		{
 			InitializeComponent ();
@@ -65,18 +64,6 @@ namespace beltenix.Views
             string csrfToken = (Application.Current.Properties["Connection"] as Connection).Cookie.GetCookies(new Uri(Constants.authServiceUri))["BPMCSRF"].Value;
             request.Headers["BPMCSRF"] = csrfToken;
             request.BeginGetRequestStream(new AsyncCallback(addreqcallback), request);
-
-            if (isRegistered)
-            {
-                isRegistered = false;
-            }
-            else
-            {
-                Device.BeginInvokeOnMainThread(async () => {
-                    await DisplayAlert("", "Спасибо за регистрацию, теперь Вы можете выполнить вход используя " + PhoneEntry.Text + " как логин", "OK");
-                    await Navigation.PopAsync();
-                });
-            }
         }
 
 		private async void addreqcallback (IAsyncResult asynchronousResult)
@@ -96,11 +83,8 @@ namespace beltenix.Views
             if (!String.IsNullOrEmpty(await userService.GetUserCodeByPhoneAsync(PhoneEntry.Text)))
             {
                 UserDialogs.Instance.Alert("Пользователь с таким номером телефона уже зарегестрирован!", "Ошибка!", "OK");
-                isRegistered = true;
                 return;
             }
-            else
-                isRegistered = false;
 
             HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
             Stream stream = request.EndGetRequestStream(asynchronousResult);
@@ -185,10 +169,10 @@ namespace beltenix.Views
 
                 if (((HttpWebResponse)response).StatusCode == HttpStatusCode.Created)
                 {
-                    foreach (XElement el in XDocument.Load(((HttpWebResponse)response).GetResponseStream()).Descendants(Constants.atom + "entry"))
-                    {
-                       
-                    }
+                    Device.BeginInvokeOnMainThread(async () => {
+                        await DisplayAlert("", "Спасибо за регистрацию, теперь Вы можете выполнить вход используя " + PhoneEntry.Text + " как логин", "OK");
+                        await Navigation.PopAsync();
+                    });
                 }
             }
             catch (Exception)
