@@ -70,6 +70,7 @@ namespace beltenix
         /// </summary>
         public static string serverUri = @"https://bpm.cargo.example/0/ServiceModel/EntityDataService.svc/";
         public static string authServiceUri = @"https://bpm.cargo.example/ServiceModel/AuthService.svc/Login";
+        public static string restorePasswordUri = @"https://bpm.example/0/ServiceModel/ProcessEngineService.svc/SxRestorePassword/Execute?Code=";
         /// <summary>
         /// XML namespaces used to read the Atom feed that the entity data service returns.
         /// </summary>

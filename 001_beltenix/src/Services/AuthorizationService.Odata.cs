@@ -59,9 +59,9 @@ namespace beltenix.Services
                     userId = user.Id.ToString();
                     ownerId = user.OwnerId.ToString();
                     contactId = user.ContactId.ToString();
-                    ((((Application.Current.Properties)["Connection"] as Connection)).UserId = user.Id.ToString());
-                    ((((Application.Current.Properties)["Connection"] as Connection)).OwnerId = user.OwnerId.ToString());
-                    ((((Application.Current.Properties)["Connection"] as Connection)).User = user);
+                    (((Application.Current.Properties)["Connection"] as Connection)).UserId = user.Id.ToString();
+                    (((Application.Current.Properties)["Connection"] as Connection)).OwnerId = user.OwnerId.ToString();
+                    (((Application.Current.Properties)["Connection"] as Connection)).User = user;
                     (Application.Current.Properties)["balance"] = user.SxBalance;
                     (Application.Current.Properties)["bonus"] = user.BonusAmount.ToString();
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using LiqPay.SDK;
 using beltenix.Models;
-using beltenix.Models.Public;
 using Xamarin.Forms;
 
 namespace beltenix.Services

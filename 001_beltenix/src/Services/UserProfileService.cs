@@ -67,7 +67,7 @@ namespace beltenix.Services
         {
             try
             {
-                var requestUri = string.Format($"https://bpm.example/0/ServiceModel/ProcessEngineService.svc/SxRestorePassword/Execute?Code=" + code + "&Phone=" + phone);
+                var requestUri = string.Format(Constants.restorePasswordUri + code + "&Phone=" + phone);
                 await restService.GetAsync(requestUri);
 
                 return true;

@@ -1,0 +1,9 @@
+namespace beltenix.Enums
+{
+    public enum EDeliveryType
+    {
+        Avia,
+        Sea,
+        Train
+    }
+}

@@ -1,0 +1,9 @@
+namespace beltenix.Enums
+{
+    public enum EPassRecoveryConditions
+    {
+        EnterPhone,
+        EnterNewPass,
+        SaveNewPass
+    }
+}

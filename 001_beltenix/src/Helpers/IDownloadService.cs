@@ -1,0 +1,7 @@
+namespace beltenix.Helpers
+{
+    public interface IDownloadService
+    {
+        string DownloadFile(byte[] fileData, string fileName);
+    }
+}

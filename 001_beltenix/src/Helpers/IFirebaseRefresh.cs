@@ -1,0 +1,7 @@
+namespace beltenix.Helpers
+{
+    public interface IFirebaseRefresh
+    {
+        void UpdateToken();
+    }
+}

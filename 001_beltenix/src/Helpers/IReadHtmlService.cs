@@ -1,0 +1,7 @@
+namespace beltenix.Helpers
+{
+    public interface IReadHtmlService
+    {
+        string ReadHtml(string fileName, string ofType);
+    }
+}

@@ -1,0 +1,7 @@
+namespace beltenix.Models.Bonuses
+{
+    public class Type
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace beltenix.Models.Cargos
+{
+    public class RequestState
+    {
+        public string Name { get; set; }
+    }
+}

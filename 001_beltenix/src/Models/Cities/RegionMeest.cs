@@ -1,0 +1,7 @@
+namespace beltenix.Models.Cities
+{
+    public class RegionMeest
+    {
+        public string Name { get; set; }
+    }
+}

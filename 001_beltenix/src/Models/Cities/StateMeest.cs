@@ -1,0 +1,7 @@
+namespace beltenix.Models.Cities
+{
+    public class StateMeest
+    {
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace beltenix.Models.Operations
+{
+    public class CashStatus
+    {
+        public string Name { get; set; }
+    }
+}

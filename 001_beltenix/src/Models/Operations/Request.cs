@@ -1,0 +1,7 @@
+namespace beltenix.Models.Operations
+{
+    public class Request
+    {
+        public string SxNumber { get; set; }
+    }
+}
