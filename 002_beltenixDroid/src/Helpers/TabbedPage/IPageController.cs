@@ -1,0 +1,9 @@
+namespace beltenix.Droid.Helpers.TabbedPage
+{
+    public interface IPageController
+    {
+        void SendAppearing();
+
+        void SendDisappearing();
+    }
+}
