@@ -170,10 +170,10 @@ namespace BpmServer
             }
             var token = Guid.NewGuid().ToString("N");
             sessions.Add(token);
-            response.AppendCookie(new Cookie(".ASPXAUTH", token, "/"));
-            response.AppendCookie(new Cookie("BPMCSRF", Guid.NewGuid().ToString("N"), "/"));
-            response.AppendCookie(new Cookie("BPMLOADER", Guid.NewGuid().ToString("N"), "/"));
-            response.AppendCookie(new Cookie("UserName", name, "/"));
+            response.Headers.Add("Set-Cookie", $".ASPXAUTH={token}; Path=/; HttpOnly");
+            response.Headers.Add("Set-Cookie", $"BPMCSRF={Guid.NewGuid():N}; Path=/");
+            response.Headers.Add("Set-Cookie", $"BPMLOADER={Guid.NewGuid():N}; Path=/; HttpOnly");
+            response.Headers.Add("Set-Cookie", $"UserName={Uri.EscapeDataString(name)}; Path=/");
             Json(response, 200, new JObject { ["Code"] = 0, ["Message"] = "" });
         }
 
@@ -376,13 +376,14 @@ namespace BpmServer
             var options = new Dictionary<string, string>();
             var part = new StringBuilder();
             var quoted = false;
-            foreach (var c in query + "&")
+            for (var n = 0; n <= query.Length; n++)
             {
+                var c = n < query.Length ? query[n] : '&';
                 if (c == '\'')
                 {
                     quoted = !quoted;
                 }
-                if (c != '&' || quoted)
+                if (n < query.Length && (c != '&' || quoted))
                 {
                     part.Append(c);
                     continue;
