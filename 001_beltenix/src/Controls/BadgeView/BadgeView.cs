@@ -7,6 +7,14 @@ namespace beltenix.Controls.BadgeView
 		private Xamarin.Forms.View view;
 		private string value;
 		private bool remainSquare;
+
+		public BadgeView()
+		{
+			InitializeComponent();
+			// The XAML sets the badge through ContentProperty, which only caches it.
+			base.Content = view;
+		}
+
 		/// <summary>
 		/// The defaults are a red badge, white text, font size 12 and the top-right corner.
 		/// </summary>
