@@ -1,5 +1,5 @@
+using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using beltenix.Effects;
 using Xamarin.Forms;
 
@@ -128,11 +128,11 @@ namespace beltenix.Controls
 
             var backButton = new ClickableStackLayout();
             backButton.Children.Add(new Image { Margin = new Thickness(20, 0), Source = "ic_back", VerticalOptions = LayoutOptions.FillAndExpand });
-            backButton.ItemTapped += async (sender, e) =>
+            backButton.ItemTapped += (sender, e) => Device.StartTimer(TimeSpan.FromMilliseconds(navigationBar.NavigatingBackInDuration), () =>
             {
-                await Task.Delay(navigationBar.NavigatingBackInDuration);
-                await navigationBar.Navigation.PopAsync();
-            };
+                navigationBar.Navigation.PopAsync();
+                return false;
+            });
             navigationBar.LeftToolbarItems.Add(backButton);
         }
     }
