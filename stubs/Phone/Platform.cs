@@ -1,0 +1,176 @@
+// Stands in for the phone (Android) that hosts the app: the platform services Xamarin.Forms and the app ask for.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.Metrics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+/// <summary>The main (UI) thread's queue; also its SynchronizationContext, so awaits resume on it.</summary>
+internal sealed class MainLoop : SynchronizationContext
+{
+    private readonly Queue<(Action Action, bool Timer)> queue = new Queue<(Action, bool)>();
+    public Thread Thread;
+
+    public void Post(Action action, bool timer = false)
+    {
+        lock (queue)
+        {
+            queue.Enqueue((action, timer));
+            Monitor.Pulse(queue);
+        }
+    }
+
+    public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
+
+    public override void Send(SendOrPostCallback d, object state)
+    {
+        if (Thread.CurrentThread == Thread)
+        {
+            d(state);
+            return;
+        }
+        using (var done = new ManualResetEventSlim())
+        {
+            Post(() => { try { d(state); } finally { done.Set(); } });
+            done.Wait();
+        }
+    }
+
+    public override SynchronizationContext CreateCopy() => this;
+
+    /// <summary>The next queued action, waiting up to <paramref name="wait"/> ms for one; null if none came.</summary>
+    public (Action Action, bool Timer)? Take(int wait)
+    {
+        lock (queue)
+        {
+            if (queue.Count == 0)
+            {
+                Monitor.Wait(queue, wait);
+            }
+            return queue.Count > 0 ? queue.Dequeue() : ((Action, bool)?)null;
+        }
+    }
+}
+
+internal sealed class PlatformServices : IPlatformServices
+{
+    private static int httpActive;
+    private static MeterListener httpMeter;
+    private readonly MainLoop main;
+    private readonly Action<string> open;
+    private readonly HashSet<Timer> timers = new HashSet<Timer>();
+
+    public PlatformServices(MainLoop main, Action<string> open)
+    {
+        this.main = main;
+        this.open = open;
+        if (httpMeter == null)
+        {
+            httpMeter = new MeterListener
+            {
+                InstrumentPublished = (i, l) => { if (i.Meter.Name == "System.Net.Http" && i.Name == "http.client.active_requests") l.EnableMeasurementEvents(i); }
+            };
+            httpMeter.SetMeasurementEventCallback<long>((i, v, t, s) => Interlocked.Add(ref httpActive, (int)v));
+            httpMeter.Start();
+        }
+    }
+
+    /// <summary>HTTP requests the app has in flight.</summary>
+    public static int HttpActive => Volatile.Read(ref httpActive);
+
+    public bool IsInvokeRequired => Thread.CurrentThread != main.Thread;
+    public OSAppTheme RequestedTheme => OSAppTheme.Light;
+    public string RuntimePlatform => Device.Android;
+
+    public void BeginInvokeOnMainThread(Action action) => main.Post(action);
+    public Ticker CreateTicker() => new NoAnimationTicker();
+    public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+    public string GetHash(string input) => GetMD5Hash(input);
+    public string GetMD5Hash(string input) => string.Concat(MD5.HashData(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
+    public Color GetNamedColor(string name) => Color.Default;
+    public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
+    public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+    public void OpenUriAction(Uri uri) => open(uri.OriginalString);
+    public void QuitApplication() => open("quit");
+    public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(Math.Min(widthConstraint, 360), 40));
+
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+    {
+        switch (size)
+        {
+            case NamedSize.Micro: return 10;
+            case NamedSize.Small: return 14;
+            case NamedSize.Medium: return 17;
+            case NamedSize.Large: return 22;
+            case NamedSize.Header: return 96;
+            case NamedSize.Title: return 24;
+            case NamedSize.Subtitle: return 16;
+            case NamedSize.Caption: return 12;
+            default: return 14;
+        }
+    }
+
+    /// <summary>Real time: the callback runs on the main thread at each interval while it returns true.</summary>
+    public void StartTimer(TimeSpan interval, Func<bool> callback)
+    {
+        Timer timer = null;
+        var stopped = false;
+        timer = new Timer(_ => main.Post(() =>
+        {
+            if (!stopped && !callback())
+            {
+                stopped = true;
+                lock (timers) { timers.Remove(timer); }
+                timer.Dispose();
+            }
+        }, true));
+        lock (timers) { timers.Add(timer); }
+        timer.Change(interval, interval);
+    }
+
+    /// <summary>As a phone with animations switched off: animations jump to their end.</summary>
+    private sealed class NoAnimationTicker : Ticker
+    {
+        public override bool SystemEnabled => false;
+        protected override void EnableTimer() => Device.BeginInvokeOnMainThread(SendFinish);
+        protected override void DisableTimer() { }
+    }
+}
+
+internal sealed class PhoneInfo : DeviceInfo
+{
+    public override Size PixelScreenSize => new Size(1080, 1920);
+    public override Size ScaledScreenSize => new Size(411, 731);
+    public override double ScalingFactor => 2.625;
+}
+
+internal sealed class SystemResources : ISystemResourcesProvider
+{
+    public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+}
+
+/// <summary>Application.Properties, kept in memory while the app runs.</summary>
+internal sealed class PropertiesStore : IDeserializer
+{
+    private readonly Dictionary<string, object> saved = new Dictionary<string, object>();
+
+    public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
+
+    public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+    {
+        saved.Clear();
+        foreach (var p in properties)
+        {
+            saved[p.Key] = p.Value;
+        }
+        return Task.CompletedTask;
+    }
+}
