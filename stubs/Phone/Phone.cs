@@ -336,7 +336,7 @@ public sealed class Phone : IDisposable
             screen.Targets.Clear();
             Dialog(screen, dialogs[0]);
         }
-        if (chain.Any(p => p.IsBusy))
+        if (chain.Append(root).Any(p => p.IsBusy))
         {
             screen.Lines.Add("(busy)");
         }

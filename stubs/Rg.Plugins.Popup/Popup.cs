@@ -7,6 +7,8 @@ namespace Rg.Plugins.Popup.Pages
 {
     public class PopupPage : ContentPage
     {
+        /// <summary>False lets the back button close the popup; true keeps it open.</summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }
 
