@@ -4,10 +4,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Plugin.FirebasePushNotification;
 using Refractored.XamForms.PullToRefresh;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using SlideOverKit;
 using Xamarin.Forms;
@@ -84,6 +86,17 @@ public sealed class Phone : IDisposable
             beltenix.Constants.serverUri = server + new Uri(beltenix.Constants.serverUri).PathAndQuery;
             beltenix.Constants.authServiceUri = server + new Uri(beltenix.Constants.authServiceUri).PathAndQuery;
             beltenix.Constants.restorePasswordUri = server + new Uri(beltenix.Constants.restorePasswordUri).PathAndQuery;
+            // A fresh app process: no handlers or popups left by an app started before in this process.
+            var push = CrossFirebasePushNotification.Current;
+            foreach (var field in push.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            {
+                field.SetValue(push, null);
+            }
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                PopupNavigation.Instance.PopAsync();
+            }
+            FirebasePushNotificationManager.Initialize(null, false);
             Application.SetCurrentApplication(new beltenix.App());
         }
         catch (Exception e)
@@ -108,16 +121,15 @@ public sealed class Phone : IDisposable
         }
         catch (Exception e)
         {
-            // On a phone this would stop the app; here it is shown on the next screen.
+            // On a phone this stops the app; here it is shown on the next screen.
             notes.Add("!! " + e.GetType().Name + ": " + e.Message);
         }
     }
 
     private string Execute(string command)
     {
-        var space = command.IndexOf(' ');
-        var verb = space < 0 ? command : command.Substring(0, space);
-        var rest = space < 0 ? "" : command.Substring(space + 1).Trim();
+        var verb = command.Split(' ')[0];
+        var rest = command.Substring(verb.Length).Trim();
         string error = null;
         try
         {
@@ -139,10 +151,10 @@ public sealed class Phone : IDisposable
                     error = Type(rest);
                     break;
                 case "scroll":
-                    error = Act(rest, t => Scroll(t.Element));
+                    error = Act(rest, t => global::Screen.Scroll(Up(t.Element, e => e is ListView || e is ItemsView)));
                     break;
                 case "pull":
-                    error = Act(rest, t => Pull(t.Element));
+                    error = Act(rest, t => Pull(Up(t.Element, e => e is PullToRefreshLayout || e is ListView l && l.IsPullToRefreshEnabled)));
                     break;
                 case "notify":
                     CrossFirebasePushNotification.Current.OpenNotification(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
@@ -174,37 +186,29 @@ public sealed class Phone : IDisposable
         return null;
     }
 
-    /// <summary>type TARGET TEXT: TARGET is the longest run of leading words that names something (or "quoted").</summary>
+    /// <summary>type TARGET TEXT: TARGET is "quoted", or the longest run of leading words that names something.</summary>
     private string Type(string rest)
     {
         var targets = Targets();
         var words = rest.Split(' ');
         Target target = null;
         string text = null;
-        if (rest.StartsWith("\"") && rest.IndexOf('"', 1) > 0)
+        var quote = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
+        if (quote > 0)
         {
-            target = Find(targets, rest.Substring(1, rest.IndexOf('"', 1) - 1));
-            text = rest.Substring(rest.IndexOf('"', 1) + 1).Trim();
+            target = Find(targets, rest.Substring(1, quote - 1));
+            text = rest.Substring(quote + 1).Trim();
         }
-        for (int n = words.Length; n > 0 && target == null; n--)
+        for (int n = words.Length; n > 0 && target == null && quote < 0; n--)
         {
             target = Find(targets, string.Join(" ", words.Take(n)));
             text = string.Join(" ", words.Skip(n));
         }
-        if (target == null)
+        switch (target == null ? null : Inputs(target.Element).FirstOrDefault())
         {
-            return "? no " + words[0];
-        }
-        var input = Inputs(target.Element).FirstOrDefault();
-        switch (input)
-        {
-            case Entry e:
-                e.Text = text;
-                break;
-            case Editor e:
-                e.Text = text;
-                break;
-            case SearchBar e:
+            case null:
+                return "? no " + rest;
+            case InputView e:
                 e.Text = text;
                 break;
             case DatePicker e:
@@ -219,12 +223,11 @@ public sealed class Phone : IDisposable
                 }
                 e.SelectedIndex = index;
                 break;
-            default:
-                return "? no input " + words[0];
         }
         return null;
     }
 
+    /// <summary>The screen's targets now; rows that came into view meanwhile get their ItemAppearing.</summary>
     private List<Target> Targets()
     {
         var screen = Build(false);
@@ -245,49 +248,38 @@ public sealed class Phone : IDisposable
         targets.FirstOrDefault(t => t.Keys.Contains(name))
         ?? targets.FirstOrDefault(t => t.Keys.Any(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase)));
 
-    private static void Scroll(Element e)
+    private static Element Up(Element e, Func<Element, bool> match)
     {
-        for (; e != null && !(e is ListView || e is ItemsView); e = e.Parent)
+        while (e != null && !match(e))
         {
+            e = e.Parent;
         }
-        global::Screen.Scroll(e);
+        return e;
     }
 
+    /// <summary>A pull: the refresh layout's Refresh, or a ListView's own pull-to-refresh.</summary>
     private static void Pull(Element e)
     {
-        for (; e != null; e = e.Parent)
-        {
-            if (e is PullToRefreshLayout layout)
-            {
-                layout.Refresh();
-                return;
-            }
-            if (e is ListView list && list.IsPullToRefreshEnabled)
-            {
-                list.BeginRefresh();
-                return;
-            }
-        }
+        (e as PullToRefreshLayout)?.Refresh();
+        (e as ListView)?.BeginRefresh();
     }
 
     #endregion
 
     #region Screen
 
-    /// <summary>The pages now shown, from the root to the top: main page or top modal, into navigation and tab pages, then a popup.</summary>
+    /// <summary>The pages now shown, from the root up: main page or top modal, into navigation and tab pages, then a popup.</summary>
     private List<Page> Chain()
     {
         var chain = new List<Page>();
-        void Add(Page page)
+        var root = Application.Current?.MainPage;
+        foreach (var start in new[] { root?.Navigation.ModalStack.LastOrDefault() ?? root, PopupNavigation.Instance.PopupStack.LastOrDefault() })
         {
-            for (; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
+            for (var page = start; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
             {
                 chain.Add(page);
             }
         }
-        var root = Application.Current?.MainPage;
-        Add(root?.Navigation.ModalStack.LastOrDefault() ?? root);
-        Add(PopupNavigation.Instance.PopupStack.LastOrDefault());
         return chain;
     }
 
@@ -295,20 +287,16 @@ public sealed class Phone : IDisposable
     private bool UpdatePages()
     {
         var chain = Chain();
-        var changed = false;
-        foreach (var page in shown.Except(chain).Reverse())
-        {
-            page.SendDisappearing();
-            changed = true;
-        }
-        foreach (var page in chain.Except(shown))
+        var gone = shown.Except(chain).Reverse().ToList();
+        var come = chain.Except(shown).ToList();
+        shown = chain;
+        gone.ForEach(p => p.SendDisappearing());
+        foreach (var page in come)
         {
             page.IsPlatformEnabled = true;
             page.SendAppearing();
-            changed = true;
         }
-        shown = chain;
-        return changed;
+        return gone.Count + come.Count > 0;
     }
 
     private Screen Build(bool final)
@@ -322,14 +310,9 @@ public sealed class Phone : IDisposable
             return screen;
         }
         var root = Application.Current.MainPage;
-        var mark = top is Rg.Plugins.Popup.Pages.PopupPage ? " (popup)" : root.Navigation.ModalStack.Count > 0 ? " (modal)" : "";
         var menu = (top as MenuContainerPage)?.SlideMenu;
-        if (menu?.IsShown == true)
-        {
-            mark = " (menu)";
-        }
-        var content = menu?.IsShown == true ? menu : (top as ContentPage)?.Content;
-        screen.Page(top, mark, mark == "" ? chain.OfType<TabbedPage>().LastOrDefault() : null, content);
+        var mark = menu?.IsShown == true ? " (menu)" : top is PopupPage ? " (popup)" : root.Navigation.ModalStack.Count > 0 ? " (modal)" : "";
+        screen.Page(top, mark, mark == "" ? chain.OfType<TabbedPage>().LastOrDefault() : null, menu?.IsShown == true ? menu : (top as ContentPage)?.Content);
         if (dialogs.Count > 0)
         {
             // A dialog is modal: only its buttons take taps.
@@ -350,95 +333,90 @@ public sealed class Phone : IDisposable
 
     private void Dialog(Screen screen, object dialog)
     {
-        void Button(string text, Action answer)
+        var alert = dialog as AlertArguments;
+        var sheet = dialog as ActionSheetArguments;
+        screen.Lines.Add("! " + global::Screen.Flat(alert != null ? alert.Title : sheet.Title));
+        if (alert != null)
         {
-            if (text != null)
-            {
-                screen.Add(0, "[" + text + "]", null, () => { dialogs.Remove(dialog); answer(); }, text);
-            }
+            screen.Lines.Add(global::Screen.Flat(alert.Message));
         }
+        var buttons = alert != null ? new[] { alert.Accept, alert.Cancel } : sheet.Buttons.Append(sheet.Destruction).Append(sheet.Cancel);
+        foreach (var text in buttons.Where(b => b != null))
+        {
+            screen.Add(0, "[" + text + "]", null, () => Answer(text), text);
+        }
+    }
+
+    /// <summary>Answers the dialog shown: with a button's text, or null for the back button.</summary>
+    private void Answer(string button)
+    {
+        var dialog = dialogs[0];
+        dialogs.RemoveAt(0);
         if (dialog is AlertArguments alert)
         {
-            screen.Lines.Add("! " + global::Screen.Flat(alert.Title));
-            screen.Lines.Add(global::Screen.Flat(alert.Message));
-            Button(alert.Accept, () => alert.SetResult(true));
-            Button(alert.Cancel, () => alert.SetResult(false));
+            alert.SetResult(button != null && button == alert.Accept);
         }
         else if (dialog is ActionSheetArguments sheet)
         {
-            screen.Lines.Add("! " + global::Screen.Flat(sheet.Title));
-            foreach (var b in sheet.Buttons.Append(sheet.Destruction).Append(sheet.Cancel))
-            {
-                Button(b, () => sheet.SetResult(b));
-            }
+            sheet.SetResult(button ?? sheet.Cancel);
         }
     }
 
     /// <summary>The hardware back button: cancels a dialog, else closes the menu or popup, else goes to the page on top.</summary>
     private void Back()
     {
+        var top = Chain().LastOrDefault();
+        var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+        var root = Application.Current.MainPage;
         if (dialogs.Count > 0)
         {
-            var dialog = dialogs[0];
-            dialogs.RemoveAt(0);
-            (dialog as AlertArguments)?.SetResult(false);
-            (dialog as ActionSheetArguments)?.SetResult((dialog as ActionSheetArguments).Cancel);
-            return;
+            Answer(null);
         }
-        var top = Chain().LastOrDefault();
-        if (top is MenuContainerPage menuPage && menuPage.SlideMenu?.IsShown == true)
+        else if (top is MenuContainerPage page && page.SlideMenu?.IsShown == true)
         {
-            menuPage.HideMenu();
-            return;
+            page.HideMenu();
         }
-        var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
-        if (popup != null)
+        else if (popup != null)
         {
             if (!popup.SendBackButtonPressed())
             {
                 PopupNavigation.Instance.PopAsync();
             }
-            return;
         }
-        var root = Application.Current.MainPage;
-        (root.Navigation.ModalStack.LastOrDefault() ?? root).SendBackButtonPressed();
+        else
+        {
+            (root.Navigation.ModalStack.LastOrDefault() ?? root).SendBackButtonPressed();
+        }
     }
 
     /// <summary>
-    /// Runs the main queue until it has been quiet (no work, no HTTP in flight) for a while, sending
-    /// page and list-row appearing as the screen changes; then the screen.
+    /// Runs the main queue until it has been quiet (no work but timers, no HTTP in flight) for a while,
+    /// sending page and list-row appearing as the screen changes; then the screen.
     /// </summary>
     private string Settle()
     {
         var cap = Stopwatch.StartNew();
         var quiet = Stopwatch.StartNew();
-        while (true)
+        while (cap.ElapsedMilliseconds < CapMs)
         {
             var item = main.Take(20);
-            if (item != null)
-            {
-                RunItem(item);
-                if (!item.Value.Timer)
-                {
-                    quiet.Restart();
-                }
-                continue;
-            }
-            if (PlatformServices.HttpActive > 0 || UpdatePages())
+            RunItem(item);
+            if (item?.Timer == false || PlatformServices.HttpActive > 0 || UpdatePages())
             {
                 quiet.Restart();
             }
-            if (quiet.ElapsedMilliseconds >= QuietMs || cap.ElapsedMilliseconds > CapMs)
+            else if (quiet.ElapsedMilliseconds >= QuietMs)
             {
-                var screen = Build(false);
-                if (screen.Appearing.Count == 0 || cap.ElapsedMilliseconds > CapMs)
+                var appearing = Build(false).Appearing;
+                if (appearing.Count == 0)
                 {
-                    return string.Join("\n", Build(true).Lines);
+                    break;
                 }
-                screen.Appearing.ForEach(a => a());
+                appearing.ForEach(a => a());
                 quiet.Restart();
             }
         }
+        return string.Join("\n", Build(true).Lines);
     }
 
     #endregion

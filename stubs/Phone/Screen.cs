@@ -89,14 +89,9 @@ internal sealed class Screen
             case Button b:
                 Add(d, "[" + (b.Text ?? b.StyleId) + "]" + (b.IsEnabled ? "" : " (disabled)"), b, tap, b.StyleId, b.Text);
                 return;
-            case Entry en:
-                Input(d, "entry", en, en.IsPassword && !string.IsNullOrEmpty(en.Text) ? new string('*', en.Text.Length) : en.Text, en.Placeholder, tap);
-                return;
-            case Editor ed:
-                Input(d, "editor", ed, ed.Text, ed.Placeholder, tap);
-                return;
-            case SearchBar sb:
-                Input(d, "search", sb, sb.Text, sb.Placeholder, tap);
+            case InputView iv:
+                var secret = (iv as Entry)?.IsPassword == true && !string.IsNullOrEmpty(iv.Text);
+                Input(d, iv is Entry ? "entry" : iv is Editor ? "editor" : "search", iv, secret ? new string('*', iv.Text.Length) : iv.Text, iv.Placeholder, tap);
                 return;
             case Picker p:
                 Input(d, "picker", p, p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : null, p.Title, tap);
