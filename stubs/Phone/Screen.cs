@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
+using beltenix.Extensions;
 using Xamarin.Forms;
 
 /// <summary>Something on the screen a command can name: by its keys (x:Name, text, placeholder, title).</summary>
@@ -51,7 +52,7 @@ internal sealed class Screen
         Walk(content, 0, null, null);
         if (tabs != null)
         {
-            Lines.Add("tabs: " + string.Join(" | ", tabs.Children.Select(c => (c == tabs.CurrentPage ? "*" : "") + c.Title)));
+            Lines.Add("tabs: " + string.Join(" | ", tabs.Children.Select(c => (c == tabs.CurrentPage ? "*" : "") + c.Title + (c.GetBadgeCount() > 0 ? $" ({c.GetBadgeCount()})" : ""))));
             foreach (var child in tabs.Children)
             {
                 Add(0, null, child, () =>
