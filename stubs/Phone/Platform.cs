@@ -30,20 +30,6 @@ internal sealed class MainLoop : SynchronizationContext
 
     public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
 
-    public override void Send(SendOrPostCallback d, object state)
-    {
-        if (Thread.CurrentThread == Thread)
-        {
-            d(state);
-            return;
-        }
-        using (var done = new ManualResetEventSlim())
-        {
-            Post(() => { try { d(state); } finally { done.Set(); } });
-            done.Wait();
-        }
-    }
-
     public override SynchronizationContext CreateCopy() => this;
 
     /// <summary>The next queued action, waiting up to <paramref name="wait"/> ms for one; null if none came.</summary>
@@ -102,21 +88,11 @@ internal sealed class PlatformServices : IPlatformServices
     public void QuitApplication() => open("quit");
     public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(Math.Min(widthConstraint, 360), 40));
 
-    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
     {
-        switch (size)
-        {
-            case NamedSize.Micro: return 10;
-            case NamedSize.Small: return 14;
-            case NamedSize.Medium: return 17;
-            case NamedSize.Large: return 22;
-            case NamedSize.Header: return 96;
-            case NamedSize.Title: return 24;
-            case NamedSize.Subtitle: return 16;
-            case NamedSize.Caption: return 12;
-            default: return 14;
-        }
-    }
+        NamedSize.Micro => 10, NamedSize.Small => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
+        NamedSize.Header => 96, NamedSize.Title => 24, NamedSize.Subtitle => 16, NamedSize.Caption => 12, _ => 14
+    };
 
     /// <summary>Real time: the callback runs on the main thread at each interval while it returns true.</summary>
     public void StartTimer(TimeSpan interval, Func<bool> callback)
@@ -160,17 +136,13 @@ internal sealed class SystemResources : ISystemResourcesProvider
 /// <summary>Application.Properties, kept in memory while the app runs.</summary>
 internal sealed class PropertiesStore : IDeserializer
 {
-    private readonly Dictionary<string, object> saved = new Dictionary<string, object>();
+    private IDictionary<string, object> saved = new Dictionary<string, object>();
 
     public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
 
     public Task SerializePropertiesAsync(IDictionary<string, object> properties)
     {
-        saved.Clear();
-        foreach (var p in properties)
-        {
-            saved[p.Key] = p.Value;
-        }
+        saved = new Dictionary<string, object>(properties);
         return Task.CompletedTask;
     }
 }

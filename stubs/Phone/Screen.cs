@@ -28,7 +28,7 @@ internal sealed class Screen
     private sealed class Window
     {
         public int Top;
-        public HashSet<object> Shown = new HashSet<object>(ReferenceEqualityComparer.Instance);
+        public HashSet<object> Shown = new HashSet<object>();
         public readonly Dictionary<object, View> Views = new Dictionary<object, View>();
     }
 
@@ -162,15 +162,15 @@ internal sealed class Screen
         {
             Walk(lv?.HeaderElement, d, null, null);
         }
-        var shown = new HashSet<object>(ReferenceEqualityComparer.Instance);
+        var shown = new HashSet<object>();
         for (int i = w.Top; i < end; i++)
         {
             int index = i;
             if (lv != null)
             {
                 var cell = (Cell)items[i];
-                shown.Add(cell);
-                if (!w.Shown.Contains(cell))
+                shown.Add(cell.BindingContext ?? cell);
+                if (!w.Shown.Contains(cell.BindingContext ?? cell))
                 {
                     Appearing.Add(() => lv.SendCellAppearing(cell));
                 }
