@@ -6,7 +6,6 @@ using beltenix.Models;
 using beltenix.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using beltenix.Constants;
 using beltenix.Extensions;
 using beltenix.Helpers;
 using TabItem = Xam.Plugin.TabView.TabItem;
