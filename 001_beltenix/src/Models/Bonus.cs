@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace beltenix.Models
 {
-    class Bonus
+    public class Bonus
     {
         public Guid Id { get; set; }
 

@@ -79,6 +79,12 @@ namespace beltenix.Models
         }
 
         /// <summary>
+        /// Gets or sets a value indicating whether the user activated the bonuses
+        /// </summary>
+        [JsonProperty("SxBonusesActivated")]
+        public bool BonusesActivated { get; set; }
+
+        /// <summary>
         /// Gets or sets the Date Activate
         /// </summary>
         [JsonProperty("SxDateActivate")]

@@ -117,6 +117,7 @@ namespace beltenix.Services
                     if (responseBirth.Data.Result.Count > 0)
                     {
                         user.DateBirth = responseBirth.Data.Result.FirstOrDefault().Date;
+                        CrossSettings.Current.AddOrUpdateValue("Anniv", responseBirth.Data.Result.FirstOrDefault().Id.ToString());
                     }
                 }
 

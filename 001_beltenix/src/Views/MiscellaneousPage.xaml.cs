@@ -1,8 +1,5 @@
 using Xamarin.Forms;
 using beltenix.ViewModels;
-using beltenix.Classes;
-using beltenix.CustomControls;
-using beltenix.Helpers.AppHelpers;
 
 namespace beltenix.Views
 {

@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using beltenix.ViewModels;
 
 namespace beltenix.Views
 {
@@ -10,6 +11,11 @@ namespace beltenix.Views
 		{
 			// Loading the XAML also creates this page's ProfilePageViewModel binding context.
 			InitializeComponent();
+		}
+
+		private void BirthDayPicker_DateSelected(object sender, DateChangedEventArgs e)
+		{
+			((ProfilePageViewModel)BindingContext).DateSelectedCommand.Execute(null);
 		}
 	}
 }

@@ -8,6 +8,11 @@ namespace beltenix.Models.Users
     public class UserBithday
     {
         /// <summary>
+        /// Gets or sets the anniversary record id
+        /// </summary>
+        public Guid Id { get; set; }
+
+        /// <summary>
         /// Gets or sets user birthday date
         /// </summary>
         public DateTime Date { get; set; }
