@@ -9,21 +9,16 @@ using Expandable;
 using beltenix.Behaviors;
 using beltenix.Controls;
 using beltenix.ViewModels;
-using beltenix.Models.Core;
 
 namespace beltenix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewCargoView : BaseContentPage
     {
-        /// <summary>
-        /// Builds the page in code, so every binding path here must match a property on the view
-        /// model set as BindingContext.
-        /// </summary>
-        public NewCargoView()
-        {
-            InitializeComponent();
-        }
+        private NewCargoView ParentPage;
+        private TitledEntry titledEntryNumber, titledEntryGoodName, titledEntryWeight, titledEntryPrice, titledEntryVolume, titledEntryVacant;
+        private StackLayout ProductCategoryStackLayout, ProductStackLayout, DeliveryTypesStackLayout, RecipientsStackLayout, ServicesExpStackLayout;
+        private ExpandableView ProductCategoryExpandableView, ProductExpandableView, DeliveryTypesExpandableView, RecipientsExpandableView, ServicesExpandableView;
+        private Image ExpandArrowImage;
 
         /// <summary>
         /// Layout order: navigation bar sits in grid row 0 (auto height), scrollable form in row 1
@@ -173,17 +168,17 @@ namespace beltenix.Views
 
             ProductCategoryStackLayout = CreateHeader("Категория товара*", "SelectedProductCategoryName");
             ProductCategoryExpandableView = CreateExpandable(ProductCategoryStackLayout,
-                new DataTemplate(new ProductCategoryTemplate { root = this }.LoadDataTemplate),
+                CreateProductCategoriesTemplate(),
                 "IsCategoriesExpanded", true);
 
             ProductStackLayout = CreateHeader("Товар*", "SelectedProductName");
             ProductExpandableView = CreateExpandable(ProductStackLayout,
-                new DataTemplate(new ProductTemplate { root = this }.LoadDataTemplate),
+                CreateProductsTemplate(),
                 "IsProductsExpanded", true);
 
             DeliveryTypesStackLayout = CreateHeader("Вид перевозки*", "SelectedTransportKindName");
             DeliveryTypesExpandableView = CreateExpandable(DeliveryTypesStackLayout,
-                new DataTemplate(new DeliveryTypeTemplate { root = this }.LoadDataTemplate),
+                CreateDeliveryTypesTemplate(),
                 "IsDeliveryTypesExpanded", true);
 
             var recipientTitleLabel = new Label
@@ -246,7 +241,7 @@ namespace beltenix.Views
                 }
             };
             RecipientsExpandableView = CreateExpandable(RecipientsStackLayout,
-                new DataTemplate(new RecipientTemplate { root = this }.LoadDataTemplate),
+                CreateRecipientsTemplate(),
                 "IsRecipientExpanded", false);
 
             ExpandArrowImage = new Image
@@ -275,7 +270,7 @@ namespace beltenix.Views
                 }
             };
             ServicesExpandableView = CreateExpandable(ServicesExpStackLayout,
-                new DataTemplate(new ServiceTemplate { root = this }.LoadDataTemplate),
+                new DataTemplate(typeof(NewCargoServicesView)),
                 null, false);
 
             var requiredFieldsLabel = new Label
@@ -361,6 +356,17 @@ namespace beltenix.Views
             grid.Children.Add(scrollView);
 
             Content = grid;
+        }
+    }
+
+    /// <summary>
+    /// The six service rows of NewCargoView.2.xaml, shown when the services panel opens.
+    /// </summary>
+    public partial class NewCargoServicesView : ContentView
+    {
+        public NewCargoServicesView()
+        {
+            InitializeComponent();
         }
     }
 }

@@ -1,13 +1,11 @@
 using System.Linq;
 using Expandable;
 using beltenix.Controls;
-using beltenix.Styles;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace beltenix.Views
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class NewCargoView : BaseContentPage {
 
         private async void OnExpandableViewStatusChanged(object sender, StatusChangedEventArgs e) {
@@ -122,6 +120,39 @@ namespace beltenix.Views
                 BindableLayout.SetItemTemplate(productList, CreateProductItemTemplate());
                 return productList;
             });
+        }
+
+        private DataTemplate CreateProductItemTemplate() {
+            return new DataTemplate(() => CreateSelectableItem("BindingContext.ProductSelectedCommand"));
+        }
+
+        private DataTemplate CreateDeliveryTypesTemplate() {
+            return new DataTemplate(() => {
+                var deliveryTypeList = new StackLayout {
+                    Spacing = 0,
+                    HorizontalOptions = LayoutOptions.FillAndExpand
+                };
+                deliveryTypeList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("DeliveryOptions"));
+                BindableLayout.SetItemTemplate(deliveryTypeList, new DataTemplate(() => {
+                    var item = CreateSelectableItem("BindingContext.DeliveryTypeSelectedCommand");
+                    var icon = new Image {
+                        Aspect = Aspect.AspectFit,
+                        HorizontalOptions = LayoutOptions.Start,
+                        VerticalOptions = LayoutOptions.Center
+                    };
+                    icon.SetBinding(Image.SourceProperty, new Binding("IconName"));
+                    ((StackLayout)((ContentRadioButton)item.Children[1]).LeftContent[0]).Children.Insert(0, icon);
+                    return item;
+                }));
+                return deliveryTypeList;
+            });
+        }
+
+        // A category row with the page command at commandPath in place of the category one.
+        private ClickableStackLayout CreateSelectableItem(string commandPath) {
+            var item = (ClickableStackLayout)CreateProductCategoryItem();
+            item.SetBinding(ClickableStackLayout.CommandProperty, new Binding(commandPath, source: ParentPage));
+            return item;
         }
 	}
 }

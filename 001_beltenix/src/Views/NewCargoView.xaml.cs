@@ -16,6 +16,11 @@ namespace beltenix.Views
     {
         List<ExpandableView> expandableViews;
 
+        /// <summary>
+        /// Builds the page in code, so every binding path here must match a property on the view
+        /// model set as BindingContext. Code-behind only builds the page; taps, delivery selection
+        /// and data come through bindings on BindingContext.
+        /// </summary>
         public NewCargoView ()
         {
             InitializeComponent();
@@ -36,11 +41,11 @@ namespace beltenix.Views
 
             // Subscribed on every appearance and removed on disappearance, so handlers are never
             // attached twice.
-            ServicesExpandableView.StatusChanged += OnStatusChanged;
-            RecipientsExpandableView.StatusChanged += OnStatusChanged;
-            DeliveryTypesExpandableView.StatusChanged += OnStatusChanged;
-            ProductCategoryExpandableView.StatusChanged += OnStatusChanged;
-            ProductExpandableView.StatusChanged += OnStatusChanged;
+            ServicesExpandableView.StatusChanged += OnExpandableViewStatusChanged;
+            RecipientsExpandableView.StatusChanged += OnExpandableViewStatusChanged;
+            DeliveryTypesExpandableView.StatusChanged += OnExpandableViewStatusChanged;
+            ProductCategoryExpandableView.StatusChanged += OnExpandableViewStatusChanged;
+            ProductExpandableView.StatusChanged += OnExpandableViewStatusChanged;
 
             // The list is built after InitializeComponent, so every panel reference here is
             // already set.
@@ -58,11 +63,11 @@ namespace beltenix.Views
         {
             base.OnDisappearing();
 
-            ServicesExpandableView.StatusChanged -= OnStatusChanged;
-            RecipientsExpandableView.StatusChanged -= OnStatusChanged;
-            DeliveryTypesExpandableView.StatusChanged -= OnStatusChanged;
-            ProductCategoryExpandableView.StatusChanged -= OnStatusChanged;
-            ProductExpandableView.StatusChanged -= OnStatusChanged;
+            ServicesExpandableView.StatusChanged -= OnExpandableViewStatusChanged;
+            RecipientsExpandableView.StatusChanged -= OnExpandableViewStatusChanged;
+            DeliveryTypesExpandableView.StatusChanged -= OnExpandableViewStatusChanged;
+            ProductCategoryExpandableView.StatusChanged -= OnExpandableViewStatusChanged;
+            ProductExpandableView.StatusChanged -= OnExpandableViewStatusChanged;
 
             // This assumes the binding context is a NewCargoViewModel; any other context makes the
             // cast null and this line throws.
@@ -78,31 +83,6 @@ namespace beltenix.Views
             titledEntryWeight.Clear();
             titledEntryVolume.Clear();
             titledEntryVacant.Clear();
-        }
-
-        /// <summary>
-        /// Keeps at most one panel open: when any panel changes state, every other expanded panel
-        /// is collapsed. Collapsing another panel can raise StatusChanged again, so this handler
-        /// may re-enter.
-        /// </summary>
-        async void OnStatusChanged(object sender, StatusChangedEventArgs e)
-        {
-            foreach (var expandableView in expandableViews)
-            {
-                // The sender is skipped so the panel that just opened is not closed again by its
-                // own event.
-                if (expandableView.IsExpanded && !sender.Equals(expandableView))
-                {
-                    expandableView.IsExpanded = false;
-                    await ExpandArrowImage.RotateTo(0);
-                }
-            }
-
-            // Rotation is reset first, so the single shared arrow ends at 180 only when the
-            // reporting panel is expanded.
-            ExpandArrowImage.RotateTo(0);
-            if (e.IsExpanded)
-                ExpandArrowImage.RotateTo(180);
         }
 
         void OnBackNavigation(object sender, EventArgs e)
