@@ -5,14 +5,8 @@ using beltenix.ViewModels;
 
 namespace beltenix.Views
 {	
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CargoPage : global::SlideOverKit.MenuContainerPage
 	{
-		public CargoPage ()
-		{
-			InitializeComponent ();
-		}
-
 		private ViewCell CreateCargoCell ()
 		{
 			var header = new Grid

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace beltenix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CargoPage : MenuContainerPage
 	{
-		public CargoPage ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Builds a new template on every read, so each access hands the list a fresh DataTemplate;
 		/// each row it creates gets its own layout, bindings and converter lookup.

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using SlideOverKit;
 using beltenix.Models.Cargos;
 using beltenix.ViewModels;
-using beltenix.Views.Menu;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -19,6 +18,9 @@ namespace beltenix.Views
         {
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
+            CargosListView.ItemTemplate = new DataTemplate(CreateCargoCell);
+            SelectedFiltersView.ItemTemplate = CreateFilterItemTemplate();
+            BindableLayout.SetItemTemplate(FiltersLayout, FilterItemTemplate);
         }
        
         private async void GoToDetails(object sender, ItemTappedEventArgs itemTappedEventArgs)
