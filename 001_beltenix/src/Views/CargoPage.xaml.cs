@@ -18,7 +18,6 @@ namespace beltenix.Views
         {
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
-            CargosListView.ItemTemplate = new DataTemplate(CreateCargoCell);
             SelectedFiltersView.ItemTemplate = CreateFilterItemTemplate();
             BindableLayout.SetItemTemplate(FiltersLayout, FilterItemTemplate);
         }
