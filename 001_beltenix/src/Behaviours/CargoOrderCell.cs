@@ -1,13 +1,14 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using beltenix.ViewModels;
 
-
-namespace beltenix.Views
-{	
-	public partial class CargoPage : global::SlideOverKit.MenuContainerPage
+namespace beltenix.Behaviours
+{
+	/// <summary>
+	/// One cargo of the cargo list as a card: number, name and date, state image and name, then the
+	/// transport and service icons beside the total and the weight.
+	/// </summary>
+	public class CargoOrderCell : ContentView
 	{
-		private ViewCell CreateCargoCell ()
+		public CargoOrderCell ()
 		{
 			var header = new Grid
 			{
@@ -188,7 +189,7 @@ namespace beltenix.Views
 			root.Children.Add(separator);
 			root.Children.Add(footer);
 
-			return new ViewCell { View = root };
+			Content = root;
 		}
 
 		private static Image CreateFlagIcon (string icon, string path)
@@ -208,8 +209,8 @@ namespace beltenix.Views
 		private IValueConverter FindConverter (string key)
 		{
 			object value;
-			// Page resources are checked before application resources, so a converter under the
-			// same key on this page overrides the application one. A resource that exists but is
+			// This view's resources are checked before application resources, so a converter under
+			// the same key here overrides the application one. A resource that exists but is
 			// not an IValueConverter yields null rather than falling through to the application
 			// lookup.
 			if (Resources != null && Resources.TryGetValue(key, out value))
