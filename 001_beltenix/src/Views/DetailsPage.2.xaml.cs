@@ -6,16 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace beltenix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetailsPage : BaseContentPage
     {
-
-        public DetailsPage()
-        {
-            InitializeComponent();
-
-        }
-
         /// <summary>
         /// Wired to StatusChanged of DeliveryTypesExpandableView and ServicesExpandableView only;
         /// the other sections have no handler, so their arrows never turn.

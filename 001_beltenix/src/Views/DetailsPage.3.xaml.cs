@@ -1,10 +1,6 @@
-using Norvavia.Mob.Resources;
 using beltenix.Behaviors;
 using beltenix.Controls;
-using beltenix.Data;
-using beltenix.Data.Dtos;
 using beltenix.Extensions;
-using beltenix.Resources;
 using beltenix.Services;
 using beltenix.ViewModels;
 using Xamarin.Forms;
@@ -12,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace beltenix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetailsPage:BaseContentPage
     {
         /// <summary>

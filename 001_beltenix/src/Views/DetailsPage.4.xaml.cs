@@ -1,10 +1,5 @@
-using beltenix.Common;
 using beltenix.Controls;
 using beltenix.Helpers;
-using beltenix.Pops;
-using beltenix.Services.Interfaces;
-using beltenix.ViewModels.Chats;
-using beltenix.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -41,6 +36,7 @@ namespace beltenix.Views
 			itemLayout.SetBinding(ClickableStackLayout.CommandProperty, new Binding("BindingContext.RecipientCheckCommand", source: this));
 			// The command receives the row's Data, not the wrapper that carries IsSelected.
 			itemLayout.SetBinding(ClickableStackLayout.CommandParameterProperty, "Data");
+			itemLayout.ItemTapped += RecipientTapped;
 
 			var separator = new BoxView
 			{
@@ -61,7 +57,7 @@ namespace beltenix.Views
 				IsEnabled = false,
 				InputTransparent = true
 			};
-			radioButton.SetValue(Layout.PaddingProperty, new Thickness(18));
+			radioButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(18));
 			radioButton.SetValue(ContentRadioButton.SelectedBackgroundColorProperty, Color.FromHex("#F8F8F8"));
 			radioButton.SetValue(ContentRadioButton.BorderImageSourceProperty, "ic_empty_checkbox");
 			radioButton.SetValue(ContentRadioButton.CheckmarkImageSourceProperty, "ic_checked");

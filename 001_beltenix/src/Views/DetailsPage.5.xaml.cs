@@ -4,12 +4,9 @@ namespace beltenix.Views
 	using Expandable;
 	using Plugin.Settings;
 	using beltenix.Controls;
-	using beltenix.Localization;
-	using beltenix.Server;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DetailsPage : BaseContentPage
 	{
 		#region fields
@@ -143,7 +140,7 @@ namespace beltenix.Views
 			radioButton.SetValue(ContentRadioButton.BorderImageSourceProperty, "ic_empty_checkbox");
 			radioButton.SetValue(ContentRadioButton.CheckmarkImageSourceProperty, "ic_checked");
 			radioButton.SetValue(ContentRadioButton.SelectedBackgroundColorProperty, Color.FromRgb(248, 248, 248));
-			radioButton.SetValue(Layout.PaddingProperty, new Thickness(15, 17));
+			radioButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15, 17));
 			// TwoWay lets the control write IsChecked back to the item's flag, so the flag and the
 			// command both see the tick state.
 			radioButton.SetBinding(ContentRadioButton.IsCheckedProperty, new Binding(checkedPath, BindingMode.TwoWay));

@@ -4,14 +4,8 @@ using beltenix.Controls;
 
 namespace beltenix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetailsPage : BaseContentPage
     {
-        public DetailsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row for one attached file: a tappable icon-and-name area plus a delete label.
         /// The row's own BindingContext is the file item, so page-level commands must be reached

@@ -15,6 +15,14 @@ namespace beltenix.Views
 		private DetailsPage()
         {
 			InitializeComponent();
+			BindableLayout.SetItemTemplate(ProductCategoryStackLayout, CreateProductCategoryItemTemplate());
+			ProductExpandableView.SecondaryViewTemplate = CreateProductsTemplate();
+			RecipientExpStackLayout.Children.Add(CreateRecipientsView());
+			ServicesExpandableView.SecondaryViewTemplate = CreateServicesTemplate();
+			var filesLayout = new StackLayout { Spacing = 0 };
+			filesLayout.SetBinding(BindableLayout.ItemsSourceProperty, "Files");
+			BindableLayout.SetItemTemplate(filesLayout, CreateFileItemTemplate());
+			((StackLayout)FilesBoxView.Parent).Children.Add(filesLayout);
 		}
 		
 		public void RecipientTapped(object sender, EventArgs e)
@@ -44,8 +52,7 @@ namespace beltenix.Views
         }
 
         /// <summary>
-        /// Must mirror OnAppearing exactly, or the next appearance adds a second handler and one
-        /// change pops twice.
+        /// Must mirror OnAppearing exactly, or the next appearance adds a second handler.
         /// </summary>
         protected override void OnDisappearing()
         {
@@ -58,12 +65,17 @@ namespace beltenix.Views
         }
 
         /// <summary>
-        /// Opening or closing any of the five sections pops this page; async void because it is an
-        /// event handler.
+        /// Keeps at most one of the five sections open: opening one collapses the others.
         /// </summary>
-        private async void OnStatusChanged(object sender, Expandable.StatusChangedEventArgs e)
+        private void OnStatusChanged(object sender, Expandable.StatusChangedEventArgs e)
         {
-            await Navigation.PopAsync();
+            if (e.Status != Expandable.ExpandStatus.Expanding)
+                return;
+            foreach (var expandableView in new[] { ServicesExpandableView, RecipientExpandableView, DeliveryTypesExpandableView, ProductCategoryExpandableView, ProductExpandableView })
+            {
+                if (expandableView != sender)
+                    expandableView.IsExpanded = false;
+            }
         }
     }
 }
