@@ -57,8 +57,8 @@ namespace beltenix.Services
                     item.RecipientLongInfo = string.Join(" ", new string[]
                     {
                         item.RecipientShortInfo,
-                        item.City.Name,
-                        item.Street.Name,
+                        item.City?.Name,
+                        item.Street?.Name,
                         item.House
                     });
                 }
