@@ -22,11 +22,13 @@ using Xamarin.Forms.Internals;
 public sealed class Phone : IDisposable
 {
     private const int QuietMs = 200;
+    private const int BusyMs = 3000;
     private const int CapMs = 15000;
     private readonly MainLoop main = new MainLoop();
     private readonly List<object> dialogs = new List<object>();
     private readonly List<string> notes = new List<string>();
     private List<Page> shown = new List<Page>();
+    private PlatformServices services;
     private bool quit;
 
     private Phone()
@@ -70,7 +72,8 @@ public sealed class Phone : IDisposable
         SynchronizationContext.SetSynchronizationContext(main);
         try
         {
-            Device.PlatformServices = new PlatformServices(main, uri => notes.Add("[open] " + uri));
+            Device.PlatformServices = services = new PlatformServices(main, uri => notes.Add("[open] " + uri));
+            Ticker.SetDefault(null);
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlags(new List<string>());
@@ -103,7 +106,7 @@ public sealed class Phone : IDisposable
         {
             notes.Add("!! " + e);
         }
-        started.SetResult(Settle());
+        started.SetResult(Settle(0));
         while (!quit)
         {
             RunItem(main.Take(Timeout.Infinite));
@@ -128,6 +131,7 @@ public sealed class Phone : IDisposable
 
     private string Execute(string command)
     {
+        var running = main.Operations;
         var verb = command.Split(' ')[0];
         var rest = command.Substring(verb.Length).Trim();
         string error = null;
@@ -169,7 +173,7 @@ public sealed class Phone : IDisposable
         {
             notes.Add("!! " + e.GetType().Name + ": " + e.Message);
         }
-        var screen = Settle();
+        var screen = Settle(running);
         return error == null ? screen : error + "\n" + screen;
     }
 
@@ -390,10 +394,11 @@ public sealed class Phone : IDisposable
     }
 
     /// <summary>
-    /// Runs the main queue until it has been quiet (no work but timers, no HTTP in flight) for a while,
-    /// sending page and list-row appearing as the screen changes; then the screen.
+    /// Runs the main queue until it has been quiet (no work but running timers, no HTTP in flight) for a
+    /// while, longer while async handlers started by this command still run (unless a dialog waits for
+    /// the user); sends page and list-row appearing as the screen changes; then the screen.
     /// </summary>
-    private string Settle()
+    private string Settle(int running)
     {
         var cap = Stopwatch.StartNew();
         var quiet = Stopwatch.StartNew();
@@ -401,11 +406,12 @@ public sealed class Phone : IDisposable
         {
             var item = main.Take(20);
             RunItem(item);
-            if (item?.Timer == false || PlatformServices.HttpActive > 0 || UpdatePages())
+            if (item?.Timer == false || PlatformServices.HttpActive > 0 || services?.Waiting > 0 || UpdatePages())
             {
                 quiet.Restart();
             }
-            else if (quiet.ElapsedMilliseconds >= QuietMs)
+            running = Math.Min(running, main.Operations);
+            if (quiet.ElapsedMilliseconds >= (main.Operations > running && dialogs.Count == 0 ? BusyMs : QuietMs))
             {
                 var appearing = Build(false).Appearing;
                 if (appearing.Count == 0)

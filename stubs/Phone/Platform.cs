@@ -17,6 +17,7 @@ using Xamarin.Forms.Internals;
 internal sealed class MainLoop : SynchronizationContext
 {
     private readonly Queue<(Action Action, bool Timer)> queue = new Queue<(Action, bool)>();
+    private int operations;
     public Thread Thread;
 
     public void Post(Action action, bool timer = false)
@@ -31,6 +32,13 @@ internal sealed class MainLoop : SynchronizationContext
     public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
 
     public override SynchronizationContext CreateCopy() => this;
+
+    /// <summary>Async void methods started on the main thread and not yet finished (event handlers, commands).</summary>
+    public int Operations => Volatile.Read(ref operations);
+
+    public override void OperationStarted() => Interlocked.Increment(ref operations);
+
+    public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 
     /// <summary>The next queued action, waiting up to <paramref name="wait"/> ms for one; null if none came.</summary>
     public (Action Action, bool Timer)? Take(int wait)
@@ -53,6 +61,7 @@ internal sealed class PlatformServices : IPlatformServices
     private readonly MainLoop main;
     private readonly Action<string> open;
     private readonly HashSet<Timer> timers = new HashSet<Timer>();
+    private int waiting;
 
     public PlatformServices(MainLoop main, Action<string> open)
     {
@@ -77,7 +86,7 @@ internal sealed class PlatformServices : IPlatformServices
     public string RuntimePlatform => Device.Android;
 
     public void BeginInvokeOnMainThread(Action action) => main.Post(action);
-    public Ticker CreateTicker() => new NoAnimationTicker();
+    public Ticker CreateTicker() => new FrameTicker(main);
     public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
     public string GetHash(string input) => GetMD5Hash(input);
     public string GetMD5Hash(string input) => string.Concat(MD5.HashData(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
@@ -94,13 +103,23 @@ internal sealed class PlatformServices : IPlatformServices
         NamedSize.Header => 96, NamedSize.Title => 24, NamedSize.Subtitle => 16, NamedSize.Caption => 12, _ => 14
     };
 
+    /// <summary>Timers not yet fired once: a delayed action is work still to come.</summary>
+    public int Waiting => Volatile.Read(ref waiting);
+
     /// <summary>Real time: the callback runs on the main thread at each interval while it returns true.</summary>
     public void StartTimer(TimeSpan interval, Func<bool> callback)
     {
         Timer timer = null;
+        var fired = false;
         var stopped = false;
+        Interlocked.Increment(ref waiting);
         timer = new Timer(_ => main.Post(() =>
         {
+            if (!fired)
+            {
+                fired = true;
+                Interlocked.Decrement(ref waiting);
+            }
             if (!stopped && !callback())
             {
                 stopped = true;
@@ -112,12 +131,19 @@ internal sealed class PlatformServices : IPlatformServices
         timer.Change(interval, interval);
     }
 
-    /// <summary>As a phone with animations switched off: animations jump to their end.</summary>
-    private sealed class NoAnimationTicker : Ticker
+    /// <summary>Animation frames at 60 per second on the main thread.</summary>
+    private sealed class FrameTicker : Ticker, IDisposable
     {
-        public override bool SystemEnabled => false;
-        protected override void EnableTimer() => Device.BeginInvokeOnMainThread(SendFinish);
-        protected override void DisableTimer() { }
+        private readonly MainLoop main;
+        private Timer timer;
+
+        public FrameTicker(MainLoop main) => this.main = main;
+
+        protected override void EnableTimer() => timer = new Timer(_ => main.Post(() => SendSignals(), true), null, 16, 16);
+
+        protected override void DisableTimer() => timer?.Dispose();
+
+        public void Dispose() => DisableTimer();
     }
 }
 

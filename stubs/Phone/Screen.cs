@@ -129,7 +129,7 @@ internal sealed class Screen
             {
                 inner.Walk(c, 0, rowRoot, rowTap);
             }
-            var text = string.Join(" ", inner.Lines.Select(s => s.Trim()));
+            var text = string.Join(" ", inner.Lines.Select(s => s.Trim()).Where(s => !s.StartsWith("<img")));
             Add(d, Check(on) + " " + text, e, tap, new[] { e.StyleId, text }.Concat(inner.Targets.SelectMany(t => t.Keys)).ToArray());
             return;
         }
@@ -157,7 +157,7 @@ internal sealed class Screen
         int n = items.Count;
         w.Top = Math.Max(0, Math.Min(w.Top, n - ListRows));
         int end = Math.Min(n, w.Top + ListRows);
-        Add(d, "<list " + list.StyleId + ": " + (n == 0 ? "empty" : $"{w.Top + 1}-{end} of {n}") + (lv?.IsRefreshing == true ? ", refreshing" : "") + ">", list, null, list.StyleId);
+        Add(d, "<list" + (string.IsNullOrEmpty(list.StyleId) ? "" : " " + list.StyleId) + ": " + (n == 0 ? "empty" : $"{w.Top + 1}-{end} of {n}") + (lv?.IsRefreshing == true ? ", refreshing" : "") + ">", list, null, list.StyleId);
         if (w.Top == 0)
         {
             Walk(lv?.HeaderElement, d, null, null);
@@ -271,7 +271,7 @@ internal sealed class Screen
                 return true;
             }
         }
-        return rowRoot != null;
+        return false;
     }
 
     private void Input(int d, string kind, View view, string text, string placeholder, Action tap)
