@@ -243,8 +243,8 @@ internal sealed class Screen
                 if (v.IsEnabled)
                 {
                     Fire(v.GestureRecognizers, v);
+                    return;
                 }
-                return;
             }
             if (p == rowRoot)
             {
