@@ -82,6 +82,8 @@ public sealed class Phone : IDisposable
             DependencyService.Register<beltenix.Helpers.IReadHtmlService, ReadHtmlService>();
             DependencyService.Register<beltenix.Helpers.IDownloadService, DownloadService>();
             DependencyService.Register<beltenix.Helpers.IFirebaseRefresh, FirebaseRefresh>();
+            // A fresh app process: no messages heard by the pages of an app started before.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => dialogs.Add(a));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => dialogs.Add(a));
             MessagingCenter.Subscribe<object, string>(this, "Toast", (s, m) => notes.Add("~ " + m));

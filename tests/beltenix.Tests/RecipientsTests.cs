@@ -15,13 +15,22 @@ namespace beltenix.Tests
 
         public RecipientsTests()
         {
-            foreach (var c in new[] { "type txtlogin 380501112233", "type txtpass cargo1", "tap Вход" }) Console.Error.WriteLine(Run(c));
+            Run("type txtlogin 380501112233", "type txtpass cargo1");
+            // The sign-in can outlast the phone's settling, so wait for the tabs.
+            for (var i = 0; i < 50 && !phone.Run(i == 0 ? "tap Вход" : "show").Contains("tabs:"); i++)
+            {
+            }
             Run("tap Еще", "tap Получатели");
         }
 
         public void Dispose() => phone.Dispose();
 
-        private string Run(params string[] commands) => commands.Select(phone.Run).Last();
+        private string Run(params string[] commands)
+        {
+            foreach (var command in commands)
+                phone.Run(command);
+            return phone.Screen;
+        }
 
         private Newtonsoft.Json.Linq.JObject Stored(string name) =>
             phone.Server.Collections["SxReceiverCollection"].Single(x => (string)x["SxName"] == name);
