@@ -221,7 +221,7 @@ internal sealed class Screen
         w.Top += ListRows;
     }
 
-    /// <summary>A tap as the phone delivers it: to the control, else the nearest tap gesture, else the list row it is in.</summary>
+    /// <summary>A tap as the phone delivers it: to the control, else the nearest tap gesture of an enabled, not input-transparent view, else the list row it is in.</summary>
     private static void Tap(Element e, Element rowRoot, Action rowTap)
     {
         switch (e)
@@ -238,12 +238,9 @@ internal sealed class Screen
         }
         for (var p = e; p != null && !(p is Page); p = p.Parent)
         {
-            if (p is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            if (p is View v && v.IsEnabled && !v.InputTransparent && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
-                if (v.IsEnabled)
-                {
-                    Fire(v.GestureRecognizers, v);
-                }
+                Fire(v.GestureRecognizers, v);
                 return;
             }
             if (p == rowRoot)
