@@ -93,7 +93,8 @@ namespace beltenix.Services.Rest
                 using (var response = await client.GetAsync(resource))
                 {
                     ThrowIfNotSuccess(response);
-                    return await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
+                    // A copy, because disposing the response closes its own stream.
+                    return new MemoryStream(await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false));
                 }
             }
         }
