@@ -15,6 +15,7 @@ namespace beltenix.Tests
         [InlineData("(380) 671-2a", "(380) 671-2")]
         [InlineData("(380) 671-", "(380) 671")]
         [InlineData("(380) ", "")]
+        [InlineData("931112247", "(380) 931-112-247")]
         public void LaysTypedDigitsOverTheMask(string typed, string expected)
         {
             var entry = new Entry();

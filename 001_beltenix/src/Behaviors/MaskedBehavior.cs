@@ -38,11 +38,13 @@ namespace beltenix.Behaviors
 
         private string Format(string text)
         {
-            // The typed digits: every digit but the mask's own ones standing in their places.
+            // The typed digits: every digit but, in text already laid over the mask, the mask's own
+            // ones standing in their places.
+            var laidOver = Mask[0] != 'X' && text[0] == Mask[0];
             var digits = new StringBuilder();
             for (var i = 0; i < text.Length; i++)
             {
-                if (char.IsDigit(text[i]) && !(i < Mask.Length && Mask[i] != 'X' && Mask[i] == text[i]))
+                if (char.IsDigit(text[i]) && !(laidOver && i < Mask.Length && Mask[i] != 'X' && Mask[i] == text[i]))
                     digits.Append(text[i]);
             }
 
