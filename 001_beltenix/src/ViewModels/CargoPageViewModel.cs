@@ -150,12 +150,12 @@ namespace beltenix.ViewModels
             if (startDate.HasValue)
             {
                 labels.Add($"с {startDate.Value:dd.MM.yyyy}");
-                queries.Add($"CreatedOn ge datetime'{startDate.Value.Date:yyyy-MM-ddTHH:mm:ss}'");
+                queries.Add($"CreatedOn ge datetime'{startDate.Value:yyyy-MM-dd}T00:00:00'");
             }
             if (endDate.HasValue)
             {
                 labels.Add($"по {endDate.Value:dd.MM.yyyy}");
-                queries.Add($"CreatedOn lt datetime'{endDate.Value.Date.AddDays(1):yyyy-MM-ddTHH:mm:ss}'");
+                queries.Add($"CreatedOn lt datetime'{endDate.Value.AddDays(1):yyyy-MM-dd}T00:00:00'");
             }
             return new CargoDateFilter
             {
