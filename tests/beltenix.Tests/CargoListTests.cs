@@ -57,24 +57,32 @@ public class CargoListTests
     }
 
     [Fact]
-    public void NewCargoReloadsTheListOnReturn()
+    public void ListReloadsOnPullAndOnReturnFromANewCargo()
     {
         using (var phone = new PhoneHarness())
         {
             SignIn(phone, "3800001", "cargo1");
-            var cargos = phone.Server.Collections["SxRequestCollection"];
-            var cargo = (JObject)cargos[0].DeepClone();
-            cargo["Id"] = Guid.NewGuid().ToString();
-            cargo["SxNumber"] = "RQ20000";
-            cargo["CreatedOn"] = "2025-06-01T00:00:00";
-            cargos.Add(cargo);
-            Assert.DoesNotContain("RQ20000", phone.Run("show"));
+            AddCargo(phone, "RQ20001");
+            Assert.Contains("- RQ20001", phone.Run("pull RQ10028"));
 
-            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send((string)cargo["Id"], "CreatedCargo"));
+            var id = AddCargo(phone, "RQ20002");
+            Assert.DoesNotContain("RQ20002", phone.Run("show"));
+            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(id, "CreatedCargo"));
             phone.Run("show");
             phone.Run("back");
-            Assert.Contains("- RQ20000", phone.Run("show"));
+            Assert.Contains("- RQ20002", phone.Run("show"));
         }
+    }
+
+    private static string AddCargo(PhoneHarness phone, string number)
+    {
+        var cargos = phone.Server.Collections["SxRequestCollection"];
+        var cargo = (JObject)cargos[0].DeepClone();
+        cargo["Id"] = Guid.NewGuid().ToString();
+        cargo["SxNumber"] = number;
+        cargo["CreatedOn"] = DateTime.Now.ToString("s");
+        cargos.Add(cargo);
+        return (string)cargo["Id"];
     }
 
     [Theory]
