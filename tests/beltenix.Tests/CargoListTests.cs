@@ -25,23 +25,23 @@ public class CargoListTests
     {
         using (var phone = new PhoneHarness())
         {
-            Assert.Contains("<list : 1-10 of 20>", SignIn(phone, "3800001", "cargo1"));
-            Assert.Contains("<list : 11-20 of 22>", phone.Run("scroll RQ10028"));
+            Assert.Contains("<list: 1-10 of 20>", SignIn(phone, "3800001", "cargo1"));
+            Assert.Contains("<list: 11-20 of 22>", phone.Run("scroll RQ10028"));
             Assert.Contains("[АРХИВ]", phone.Run("scroll RQ10018"));
             var archive = phone.Run("tap АРХИВ");
-            Assert.Contains("<list : 1-6 of 6>", archive);
+            Assert.Contains("<list: 1-6 of 6>", archive);
             Assert.Contains("Complete/Завершена", archive);
-            Assert.Contains("<list : 1-10 of 20>", phone.Run("tap ic_closefilter"));
+            Assert.Contains("<list: 1-10 of 20>", phone.Run("tap ic_closefilter"));
 
             phone.Run("tap ic_settings");
             phone.Run("tap Shipping/В пути");
             phone.Run("type StartDatePicker 20.04.2025");
             var filtered = phone.Run("tap Готово");
-            Assert.Contains("<list : 1-1 of 1>", filtered);
+            Assert.Contains("<list: 1-1 of 1>", filtered);
             Assert.Contains("с 20.04.2025", filtered);
-            Assert.Contains("<list : 1-6 of 6>", phone.Run("tap ic_closefilter"));
+            Assert.Contains("<list: 1-6 of 6>", phone.Run("tap ic_closefilter"));
             phone.Run("tap ic_settings");
-            Assert.Contains("<list : 1-10 of 20>", phone.Run("tap Сбросить"));
+            Assert.Contains("<list: 1-10 of 20>", phone.Run("tap Сбросить"));
 
             Assert.Contains("== DetailsPage: RQ10027", phone.Run("tap RQ10027"));
         }
