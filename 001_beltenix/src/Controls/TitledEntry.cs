@@ -137,7 +137,7 @@ namespace beltenix.Controls
 
         public void Clear()
         {
-            Text = null;
+            Text = string.Empty;
         }
 
         private static BindableProperty Create(string name, Type type, object defaultValue)
