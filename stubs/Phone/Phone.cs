@@ -155,7 +155,7 @@ public sealed class Phone : IDisposable
                     error = Type(rest);
                     break;
                 case "scroll":
-                    error = Act(rest, t => global::Screen.Scroll(Up(t.Element, e => e is ListView || e is ItemsView)));
+                    error = Act(rest, t => { if (Up(t.Element, e => e is ListView) is ListView list) global::Screen.Scroll(list); });
                     break;
                 case "pull":
                     error = Act(rest, t => Pull(Up(t.Element, e => e is PullToRefreshLayout || e is ListView l && l.IsPullToRefreshEnabled)));

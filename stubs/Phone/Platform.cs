@@ -94,7 +94,7 @@ internal sealed class PlatformServices : IPlatformServices
     public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
     public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
     public void OpenUriAction(Uri uri) => open(uri.OriginalString);
-    public void QuitApplication() => open("quit");
+    public void QuitApplication() { }
     public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(Math.Min(widthConstraint, 360), 40));
 
     public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch

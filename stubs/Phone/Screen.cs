@@ -19,7 +19,7 @@ internal sealed class Target
 internal sealed class Screen
 {
     private const int ListRows = 10;
-    private static readonly ConditionalWeakTable<BindableObject, Window> windows = new ConditionalWeakTable<BindableObject, Window>();
+    private static readonly ConditionalWeakTable<ListView, Window> windows = new ConditionalWeakTable<ListView, Window>();
     public readonly List<string> Lines = new List<string>();
     public readonly List<Target> Targets = new List<Target>();
     /// <summary>ItemAppearing to raise for list rows shown for the first time.</summary>
@@ -29,7 +29,6 @@ internal sealed class Screen
     {
         public int Top;
         public HashSet<object> Shown = new HashSet<object>();
-        public readonly Dictionary<object, View> Views = new Dictionary<object, View>();
     }
 
     public void Add(int depth, string text, Element element, Action tap, params string[] keys)
@@ -118,9 +117,6 @@ internal sealed class Screen
             case ListView lv:
                 List(lv, d);
                 return;
-            case ItemsView iv:
-                List(iv, d);
-                return;
         }
         if (e is View && e.GetType().GetProperty("IsChecked")?.GetValue(e) is bool on)
         {
@@ -149,50 +145,34 @@ internal sealed class Screen
     }
 
     /// <summary>A list shows a screenful of rows from its scroll position, raising ItemAppearing for the newly shown.</summary>
-    private void List(View list, int d)
+    private void List(ListView list, int d)
     {
         var w = windows.GetOrCreateValue(list);
-        var lv = list as ListView;
-        var items = lv != null ? lv.TemplatedItems.Cast<object>().ToList() : ((ItemsView)list).ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-        int n = items.Count;
+        var cells = list.TemplatedItems.ToList();
+        int n = cells.Count;
         w.Top = Math.Max(0, Math.Min(w.Top, n - ListRows));
         int end = Math.Min(n, w.Top + ListRows);
-        Add(d, "<list" + (string.IsNullOrEmpty(list.StyleId) ? "" : " " + list.StyleId) + ": " + (n == 0 ? "empty" : $"{w.Top + 1}-{end} of {n}") + (lv?.IsRefreshing == true ? ", refreshing" : "") + ">", list, null, list.StyleId);
+        Add(d, "<list" + (string.IsNullOrEmpty(list.StyleId) ? "" : " " + list.StyleId) + ": " + (n == 0 ? "empty" : $"{w.Top + 1}-{end} of {n}") + (list.IsRefreshing ? ", refreshing" : "") + ">", list, null, list.StyleId);
         if (w.Top == 0)
         {
-            Walk(lv?.HeaderElement, d, null, null);
+            Walk(list.HeaderElement, d, null, null);
         }
         var shown = new HashSet<object>();
         for (int i = w.Top; i < end; i++)
         {
-            int index = i;
-            if (lv != null)
+            var cell = cells[i];
+            var index = i;
+            shown.Add(cell.BindingContext ?? cell);
+            if (!w.Shown.Contains(cell.BindingContext ?? cell))
             {
-                var cell = (Cell)items[i];
-                shown.Add(cell.BindingContext ?? cell);
-                if (!w.Shown.Contains(cell.BindingContext ?? cell))
-                {
-                    Appearing.Add(() => lv.SendCellAppearing(cell));
-                }
-                Row(d, cell is ViewCell vc ? vc.View : cell, () => lv.NotifyRowTapped(index, cell), cell.BindingContext);
-                continue;
+                Appearing.Add(() => list.SendCellAppearing(cell));
             }
-            var item = items[i];
-            if (!w.Views.TryGetValue(item, out var view))
-            {
-                var iv = (ItemsView)list;
-                var template = iv.ItemTemplate is DataTemplateSelector s ? s.SelectTemplate(item, iv) : iv.ItemTemplate;
-                view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
-                view.BindingContext = item;
-                view.Parent = iv;
-                w.Views[item] = view;
-            }
-            Row(d, view, () => { if (list is SelectableItemsView sv && sv.SelectionMode != SelectionMode.None) sv.SelectedItem = item; }, item);
+            Row(d, cell is ViewCell vc ? vc.View : cell, () => list.NotifyRowTapped(index, cell), cell.BindingContext);
         }
         w.Shown = shown;
         if (end == n)
         {
-            Walk(lv?.FooterElement, d, null, null);
+            Walk(list.FooterElement, d, null, null);
         }
     }
 
@@ -215,11 +195,7 @@ internal sealed class Screen
         Lines[start] = Lines[start].Substring(0, 2 * d) + "- " + Lines[start].Substring(2 * d + 2);
     }
 
-    public static void Scroll(BindableObject list)
-    {
-        var w = windows.GetOrCreateValue(list);
-        w.Top += ListRows;
-    }
+    public static void Scroll(ListView list) => windows.GetOrCreateValue(list).Top += ListRows;
 
     /// <summary>A tap as the phone delivers it: to the control, else the nearest tap gesture, else the list row it is in.</summary>
     private static void Tap(Element e, Element rowRoot, Action rowTap)
@@ -230,20 +206,18 @@ internal sealed class Screen
                 b.SendClicked();
                 return;
             case Switch s:
-                if (s.IsEnabled) s.IsToggled = !s.IsToggled;
+                s.IsToggled ^= s.IsEnabled;
                 return;
             case CheckBox c:
-                if (c.IsEnabled) c.IsChecked = !c.IsChecked;
+                c.IsChecked ^= c.IsEnabled;
                 return;
         }
         for (var p = e; p != null && !(p is Page); p = p.Parent)
         {
-            if (p is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            // A disabled view takes no part in hit testing: the tap goes to what lies under it.
+            if (p is View v && v.IsEnabled && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
-                if (v.IsEnabled)
-                {
-                    Fire(v.GestureRecognizers, v);
-                }
+                Fire(v.GestureRecognizers, v);
                 return;
             }
             if (p == rowRoot)
