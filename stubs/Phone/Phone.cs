@@ -208,7 +208,7 @@ public sealed class Phone : IDisposable
             target = Find(targets, string.Join(" ", words.Take(n)));
             text = string.Join(" ", words.Skip(n));
         }
-        switch (target == null ? null : Inputs(target.Element).FirstOrDefault())
+        switch (target?.Element == null ? null : Inputs(target.Element).FirstOrDefault())
         {
             case null:
                 return "? no " + rest;

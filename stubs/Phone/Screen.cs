@@ -28,6 +28,7 @@ internal sealed class Screen
     private sealed class Window
     {
         public int Top;
+        public object Source;
         public HashSet<object> Shown = new HashSet<object>();
     }
 
@@ -148,6 +149,12 @@ internal sealed class Screen
     private void List(ListView list, int d)
     {
         var w = windows.GetOrCreateValue(list);
+        if (w.Source != list.ItemsSource)
+        {
+            // A new source starts the list from its top.
+            w.Source = list.ItemsSource;
+            w.Top = 0;
+        }
         var cells = list.TemplatedItems.ToList();
         int n = cells.Count;
         w.Top = Math.Max(0, Math.Min(w.Top, n - ListRows));
