@@ -213,12 +213,7 @@ public sealed class Phone : IDisposable
             case null:
                 return "? no " + rest;
             case InputView e:
-                // Cleared, then typed a key at a time, as the keyboard does.
-                e.Text = "";
-                foreach (var c in text)
-                {
-                    e.Text += c;
-                }
+                e.Text = text;
                 break;
             case DatePicker e:
                 e.Date = DateTime.ParseExact(text, "dd.MM.yyyy", CultureInfo.InvariantCulture);
