@@ -56,7 +56,7 @@ namespace beltenix.ViewModels
             set => SetValue(ref isListRefreshing, value);
         }
 
-        public ICommand OpenBonusUriCommand => new Command(() => Device.OpenUri(new Uri("http://www.carrier.example/bonus/")));
+        public ICommand OpenBonusUriCommand => new Command(() => Device.OpenUri(new Uri("http://www.carrier.example/rules/")));
         public ICommand ActivateBonusesCommand => new Command(ActivateBonuses);
         public ICommand RefreshUserBonusesCommand => new Command(async () =>
         {

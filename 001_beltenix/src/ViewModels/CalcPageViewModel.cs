@@ -125,7 +125,7 @@ namespace beltenix.ViewModels
         /// <summary>
         /// The weight at the rate per kilogram, plus the insurance percent of the invoice price.
         /// </summary>
-        public static decimal Price(decimal weight, decimal rate, decimal invoicePrice, decimal insurancePercent)
+        private static decimal Price(decimal weight, decimal rate, decimal invoicePrice, decimal insurancePercent)
         {
             return weight * rate + invoicePrice * insurancePercent / 100;
         }
