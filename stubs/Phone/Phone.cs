@@ -157,7 +157,7 @@ public sealed class Phone : IDisposable
                     error = Type(rest);
                     break;
                 case "scroll":
-                    error = Act(rest, t => global::Screen.Scroll(Up(t.Element, e => e is ListView || e is ItemsView)));
+                    error = Act(rest, t => { if (Up(t.Element, e => e is ListView) is ListView list) global::Screen.Scroll(list); });
                     break;
                 case "pull":
                     error = Act(rest, t => Pull(Up(t.Element, e => e is PullToRefreshLayout || e is ListView l && l.IsPullToRefreshEnabled)));
@@ -210,7 +210,7 @@ public sealed class Phone : IDisposable
             target = Find(targets, string.Join(" ", words.Take(n)));
             text = string.Join(" ", words.Skip(n));
         }
-        switch (target == null ? null : Inputs(target.Element).FirstOrDefault())
+        switch (target?.Element == null ? null : Inputs(target.Element).FirstOrDefault())
         {
             case null:
                 return "? no " + rest;
