@@ -3,44 +3,10 @@ using System;
 namespace beltenix.Models.Cargos
 {
     /// <summary>
-    /// The changes of a cargo sent to the server; an id left null is not sent.
+    /// The changes of a cargo sent to the server.
     /// </summary>
-    public class CargoUpdateRequest
+    public class CargoUpdateRequest : CargoRequest
     {
         public Guid Id { get; set; }
-
-        public string Name { get; set; }
-
-        public string Notes { get; set; }
-
-        public string DeclarationNumber { get; set; }
-
-        public Guid TransportKindId { get; set; }
-
-        public Guid? ProductCategoryId { get; set; }
-
-        public Guid? ProductId { get; set; }
-
-        public Guid? RecipientId { get; set; }
-
-        public decimal Weight { get; set; }
-
-        public decimal Volume { get; set; }
-
-        public decimal Price { get; set; }
-
-        public int PlacesAmount { get; set; }
-
-        public bool IsFullCheck { get; set; }
-
-        public bool IsAuditComplete { get; set; }
-
-        public bool IsDangerous { get; set; }
-
-        public bool FromHongKong { get; set; }
-
-        public bool IsBackNds { get; set; }
-
-        public bool IsStorage { get; set; }
     }
 }
