@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using beltenix.Enums;
 
 namespace beltenix.Models
@@ -17,5 +19,15 @@ namespace beltenix.Models
 
         public string Name { get; set; }
         public EDeliveryType  DeliveryType{ get; set; }
+
+        /// <summary>
+        /// The three transport kinds, each with its icon, as a list to choose from.
+        /// </summary>
+        public static List<SelectableData<DeliveryOption>> CreateSelectableList()
+        {
+            return new[] { new DeliveryOption("Авиа", EDeliveryType.Avia), new DeliveryOption("Море", EDeliveryType.Sea), new DeliveryOption("Поезд", EDeliveryType.Train) }
+                .Select(x => new SelectableData<DeliveryOption>(x) { IconName = Constants.TransportKindIcons[Constants.TransportKindIDs[x.DeliveryType]] })
+                .ToList();
+        }
     }
 }

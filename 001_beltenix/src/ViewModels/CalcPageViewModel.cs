@@ -26,11 +26,7 @@ namespace beltenix.ViewModels
         {
             userProfileService = new UserProfileService();
             cargoService = new CargoService();
-            DeliveryOptions = new[] { ("Авиа", EDeliveryType.Avia), ("Море", EDeliveryType.Sea), ("Поезд", EDeliveryType.Train) }
-                .Select(x => new SelectableData<DeliveryOption>(new DeliveryOption(x.Item1, x.Item2))
-                {
-                    IconName = Constants.TransportKindIcons[Constants.TransportKindIDs[x.Item2]]
-                }).ToList();
+            DeliveryOptions = DeliveryOption.CreateSelectableList();
             LoadCategories();
         }
 

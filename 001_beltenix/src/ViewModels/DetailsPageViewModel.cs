@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using Newtonsoft.Json;
-using beltenix.Enums;
 using beltenix.Helpers;
 using beltenix.Models;
 using beltenix.Models.Cargos;
@@ -73,12 +72,7 @@ namespace beltenix.ViewModels
 
         #region PROPERTIES
 
-        public List<SelectableData<DeliveryOption>> DeliveryOptions { get; } = new[]
-        {
-            new DeliveryOption("Авиа", EDeliveryType.Avia),
-            new DeliveryOption("Море", EDeliveryType.Sea),
-            new DeliveryOption("Поезд", EDeliveryType.Train)
-        }.Select(x => new SelectableData<DeliveryOption>(x) { IconName = Constants.TransportKindIcons[Constants.TransportKindIDs[x.DeliveryType]] }).ToList();
+        public List<SelectableData<DeliveryOption>> DeliveryOptions { get; } = DeliveryOption.CreateSelectableList();
 
         public List<SelectableData<ProductCategory>> ProductCategories
         {

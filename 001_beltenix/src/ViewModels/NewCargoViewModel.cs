@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using beltenix.Enums;
 using beltenix.Models;
 using beltenix.Models.Cargos;
 using beltenix.Services;
@@ -34,11 +33,7 @@ namespace beltenix.ViewModels
 
         public NewCargoViewModel()
         {
-            DeliveryOptions = new[] { ("Авиа", EDeliveryType.Avia), ("Море", EDeliveryType.Sea), ("Поезд", EDeliveryType.Train) }
-                .Select(x => new SelectableData<DeliveryOption>(new DeliveryOption(x.Item1, x.Item2))
-                {
-                    IconName = Constants.TransportKindIcons[Constants.TransportKindIDs[x.Item2]]
-                }).ToList();
+            DeliveryOptions = DeliveryOption.CreateSelectableList();
         }
 
         #region COMMANDS
