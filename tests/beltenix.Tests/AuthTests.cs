@@ -13,32 +13,13 @@ namespace beltenix.Tests
     [Collection("phone")]
     public class AuthTests
     {
-        /// <summary>Runs the command, then looks again until one of the texts shows (work on the thread pool shows late).</summary>
-        internal static string Until(PhoneHarness h, string command, params string[] any)
-        {
-            var screen = h.Run(command);
-            for (var i = 0; i < 50 && !any.Any(screen.Contains); i++)
-            {
-                Thread.Sleep(100);
-                screen = h.Run("show");
-            }
-            return screen;
-        }
-
-        internal static string SignIn(PhoneHarness h, string login, string password)
-        {
-            h.Run("type txtlogin " + login);
-            h.Run("type txtpass " + password);
-            return Until(h, "tap Вход", "tabs:", "Неверный");
-        }
-
         [Fact]
         public void StartOpensSignInThenTheTabsOnceSignedIn()
         {
             using (var h = new PhoneHarness())
             {
                 Assert.StartsWith("== AuthPage", h.Screen);
-                SignIn(h, "3800001", "cargo1");
+                h.SignIn("3800001", "cargo1");
                 Assert.Contains("tabs: *Грузы", h.Restart());
             }
         }
@@ -49,9 +30,9 @@ namespace beltenix.Tests
             using (var h = new PhoneHarness())
             {
                 Assert.Contains("[Вход] (disabled)", h.Run("type txtlogin 380501112233"));
-                Assert.Contains("Неверный логин или пароль!", SignIn(h, "380501112233", "wrong"));
+                Assert.Contains("Неверный логин или пароль!", h.SignIn("380501112233", "wrong"));
                 h.Run("tap OK");
-                Assert.Contains("tabs: *Грузы", SignIn(h, "380501112233", "cargo1"));
+                Assert.Contains("tabs: *Грузы", h.SignIn("380501112233", "cargo1"));
             }
         }
 
@@ -66,10 +47,10 @@ namespace beltenix.Tests
                 h.Run("type PhoneEntry 380931112244");
                 h.Run("type PasswordEntry secret1");
                 h.Run("type RepeatPasswordEntry secret1");
-                Assert.Contains("Спасибо за регистрацию", Until(h, "tap btnaccept", "Спасибо"));
+                Assert.Contains("Спасибо за регистрацию", h.Until("tap btnaccept", "Спасибо"));
                 Assert.StartsWith("== AuthPage", h.Run("tap OK"));
                 Assert.Single(h.Server.Collections["ContactCollection"], c => (string)c["Phone"] == "380931112244");
-                Assert.Contains("tabs: *Грузы", SignIn(h, "380931112244", "secret1"));
+                Assert.Contains("tabs: *Грузы", h.SignIn("380931112244", "secret1"));
             }
         }
 
@@ -80,14 +61,14 @@ namespace beltenix.Tests
             {
                 h.Run("tap Забыли пароль?");
                 h.Run("type Телефон (380) 671234567");
-                Until(h, "tap Отправить", "Код из СМС");
+                h.Until("tap Отправить", "Код из СМС");
                 var sms = (string)h.Server.Collections["AccountCollection"].Single(a => (string)a["Phone"] == "380671234567")["SxKey"];
                 h.Run("type Код из СМС " + sms);
                 h.Run("type Новый пароль fresh1");
                 h.Run("type Повторите пароль fresh1");
-                Assert.Contains("Ваш новый пароль успешно сохранен", Until(h, "tap Продолжить", "сохранен"));
+                Assert.Contains("Ваш новый пароль успешно сохранен", h.Until("tap Продолжить", "сохранен"));
                 Assert.StartsWith("== AuthPage", h.Run("tap Перейти ко входу"));
-                Assert.Contains("tabs: *Грузы", SignIn(h, "380671234567", "fresh1"));
+                Assert.Contains("tabs: *Грузы", h.SignIn("380671234567", "fresh1"));
             }
         }
 
@@ -96,11 +77,11 @@ namespace beltenix.Tests
         {
             using (var h = new PhoneHarness())
             {
-                SignIn(h, "3800001", "cargo1");
+                h.SignIn("3800001", "cargo1");
                 h.Run("tap Еще");
                 Assert.StartsWith("== AuthPage", h.Run("tap Выйти"));
-                SignIn(h, "3800002", "cargo2");
-                Assert.Contains("У вас пока нет грузов", Until(h, "back", "У вас пока нет грузов"));
+                h.SignIn("3800002", "cargo2");
+                Assert.Contains("У вас пока нет грузов", h.Until("back", "У вас пока нет грузов"));
                 h.Run("tap Еще");
                 h.Run("tap Выйти");
                 Assert.StartsWith("== AuthPage", h.Restart());
@@ -114,15 +95,15 @@ namespace beltenix.Tests
             {
                 h.Run("tap Забыли пароль?");
                 h.Run("type Телефон (380) 999999999");
-                Assert.Contains("~ Произошла ошибка!", Until(h, "tap Отправить", "Произошла ошибка"));
+                Assert.Contains("~ Произошла ошибка!", h.Until("tap Отправить", "Произошла ошибка"));
                 h.Run("type Телефон (380) 501112233");
-                Until(h, "tap Отправить", "Код из СМС");
+                h.Until("tap Отправить", "Код из СМС");
                 h.Run("type Код из СМС 000000");
                 h.Run("type Новый пароль fresh1");
                 h.Run("type Повторите пароль fresh2");
                 Assert.Contains("Пароли не совпадают", h.Run("tap Продолжить"));
                 h.Run("type Повторите пароль fresh1");
-                Assert.Contains("~ Произошла ошибка!", Until(h, "tap Продолжить", "Произошла ошибка"));
+                Assert.Contains("~ Произошла ошибка!", h.Until("tap Продолжить", "Произошла ошибка"));
                 Assert.Equal("cargo1", (string)h.Server.Collections["AccountCollection"].Single(a => (string)a["Phone"] == "380501112233")["SxTrackPass"]);
             }
         }

@@ -5,9 +5,7 @@ public class CalcTests
 {
     private static string Calculate(PhoneHarness phone, string weight, string price, string kind)
     {
-        phone.Run("type txtlogin 3800001");
-        phone.Run("type txtpass cargo1");
-        phone.Run("tap Вход");
+        phone.SignIn("3800001", "cargo1");
         phone.Run("tap Калькулятор");
         if (weight != null) phone.Run("type titledEntryWeight " + weight);
         if (price != null) phone.Run("type titledEntryInvoicePrice " + price);

@@ -10,22 +10,12 @@ using Xunit;
 [Collection("phone")]
 public class CargoListTests
 {
-    private static string SignIn(PhoneHarness phone, string login, string password)
-    {
-        phone.Run("type txtlogin " + login);
-        phone.Run("type txtpass " + password);
-        var screen = phone.Run("tap Вход");
-        for (int i = 0; i < 20 && !screen.Contains("== CargoPage"); i++)
-            screen = phone.Run("show");
-        return screen;
-    }
-
     [Fact]
     public void ListPagesFiltersShowsTheArchiveAndOpensACargo()
     {
         using (var phone = new PhoneHarness())
         {
-            Assert.Contains("<list: 1-10 of 20>", SignIn(phone, "3800001", "cargo1"));
+            Assert.Contains("<list: 1-10 of 20>", phone.SignIn("3800001", "cargo1"));
             Assert.Contains("<list: 11-20 of 22>", phone.Run("scroll RQ10028"));
             Assert.Contains("[АРХИВ]", phone.Run("scroll RQ10018"));
             var archive = phone.Run("tap АРХИВ");
@@ -52,7 +42,7 @@ public class CargoListTests
     {
         using (var phone = new PhoneHarness())
         {
-            Assert.Contains("У вас пока нет грузов", SignIn(phone, "3800002", "cargo2"));
+            Assert.Contains("У вас пока нет грузов", phone.SignIn("3800002", "cargo2"));
         }
     }
 
@@ -61,7 +51,7 @@ public class CargoListTests
     {
         using (var phone = new PhoneHarness())
         {
-            SignIn(phone, "3800001", "cargo1");
+            phone.SignIn("3800001", "cargo1");
             AddCargo(phone, "RQ20001");
             Assert.Contains("- RQ20001", phone.Run("pull RQ10028"));
 

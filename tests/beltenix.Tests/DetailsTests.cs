@@ -17,9 +17,7 @@ namespace beltenix.Tests
         private static PhoneHarness SignedIn()
         {
             var phone = new PhoneHarness();
-            phone.Run("type txtlogin 3800001");
-            phone.Run("type txtpass cargo1");
-            phone.Run("tap Вход");
+            phone.SignIn("3800001", "cargo1");
             return phone;
         }
 

@@ -24,9 +24,7 @@ public sealed class FinanceTests : IDisposable
 
     private string OpenUnpaid()
     {
-        phone.Run("type txtlogin 380501112233");
-        phone.Run("type txtpass cargo1");
-        phone.Run("tap Вход");
+        phone.SignIn("380501112233", "cargo1");
         phone.Run("tap Финансы");
         return phone.Run("tap НЕОПЛАЧЕННЫЕ СЧЕТА");
     }
@@ -92,7 +90,7 @@ public sealed class FinanceTests : IDisposable
         PayTwo();
 
         Device.BeginInvokeOnMainThread(() => PaymentPage.FindByName<PaymentWebView>("PaymentWebView").CurrentUrl = "http://127.0.0.1/checkout/success/");
-        var screen = phone.Run("show");
+        var screen = phone.Until("show", "== FinancialOperationsView");
 
         Assert.Contains("== FinancialOperationsView", screen);
         Assert.All(new[] { Op104, Op107 }, id => Assert.True((bool)phone.Server.Find("SxOperationCollection", id)["SxConfirmed"]));

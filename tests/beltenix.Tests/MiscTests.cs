@@ -6,12 +6,7 @@ public class MiscTests
 {
     private static string OpenMisc(PhoneHarness phone, string login = "3800001", string password = "cargo1")
     {
-        phone.Run("type txtlogin " + login);
-        phone.Run("type txtpass " + password);
-        // The sign-in can outlast the phone's settling, so wait for the tabs.
-        for (var i = 0; i < 50 && !phone.Run(i == 0 ? "tap Вход" : "show").Contains("tabs:"); i++)
-        {
-        }
+        phone.SignIn(login, password);
         return phone.Run("tap Еще");
     }
 

@@ -10,11 +10,7 @@ public class NewCargoTests
 {
     private static void OpenForm(PhoneHarness phone)
     {
-        phone.Run("type txtlogin 3800001");
-        phone.Run("type txtpass cargo1");
-        var screen = phone.Run("tap Вход");
-        for (int i = 0; i < 20 && !screen.Contains("== CargoPage"); i++)
-            screen = phone.Run("show");
+        phone.SignIn("3800001", "cargo1");
         phone.Run("tap ic_add");
         phone.Run("type Трекномер* UA 777 888");
         phone.Run("type Наименование* Фонарики");

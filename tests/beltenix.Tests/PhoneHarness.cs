@@ -3,6 +3,8 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Linq;
 using Xunit;
 
 /// <summary>Tests that drive the app run one at a time: Xamarin.Forms and the app are one per process.</summary>
@@ -38,6 +40,25 @@ public sealed class PhoneHarness : IDisposable
     public string Screen => Phone.Screen;
 
     public string Run(string command) => Phone.Run(command);
+
+    /// <summary>Runs the command, then looks again until one of the texts shows (work on the thread pool shows late).</summary>
+    public string Until(string command, params string[] any)
+    {
+        var screen = Run(command);
+        for (var i = 0; i < 50 && !any.Any(screen.Contains); i++)
+        {
+            Thread.Sleep(100);
+            screen = Run("show");
+        }
+        return screen;
+    }
+
+    public string SignIn(string login, string password)
+    {
+        Run("type txtlogin " + login);
+        Run("type txtpass " + password);
+        return Until("tap Вход", "tabs:", "Неверный");
+    }
 
     /// <summary>Closes the app and starts it again on the same storage, as after a phone restart.</summary>
     public string Restart()

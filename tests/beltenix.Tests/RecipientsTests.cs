@@ -15,11 +15,7 @@ namespace beltenix.Tests
 
         public RecipientsTests()
         {
-            Run("type txtlogin 380501112233", "type txtpass cargo1");
-            // The sign-in can outlast the phone's settling, so wait for the tabs.
-            for (var i = 0; i < 50 && !phone.Run(i == 0 ? "tap Вход" : "show").Contains("tabs:"); i++)
-            {
-            }
+            phone.SignIn("380501112233", "cargo1");
             Run("tap Еще", "tap Получатели");
         }
 
