@@ -22,7 +22,7 @@ namespace Acr.UserDialogs
 
     public class UserDialogs : IUserDialogs
     {
-        public static IUserDialogs Instance { get; set; } = new UserDialogs();
+        public static IUserDialogs Instance { get; } = new UserDialogs();
 
         public void Alert(string message, string title = null, string okText = "OK")
         {

@@ -231,16 +231,11 @@ namespace BpmServer
                 files.TryGetValue(FileKey(name, id, match.Groups[3].Value), out var data);
                 Send(response, 200, "application/octet-stream", data ?? new byte[0]);
             }
-            else if (match.Groups[3].Success && method == "PUT")
-            {
-                files[FileKey(name, id, match.Groups[3].Value)] = body;
-                Send(response, 204, null, new byte[0]);
-            }
             else if (method == "GET")
             {
                 Json(response, 200, new JObject { ["d"] = Output(entity, expand) });
             }
-            else if (method == "PUT" || method == "MERGE" || method == "PATCH")
+            else if (method == "PUT")
             {
                 foreach (var property in (atom ? ReadAtom(body) : ParseJson(body)).Properties().Where(p => p.Name != "Id"))
                 {

@@ -25,8 +25,6 @@ namespace Expandable
         }
 
         public ExpandStatus Status { get; }
-
-        public bool IsExpanded => Status == ExpandStatus.Expanding || Status == ExpandStatus.Expanded;
     }
 
     public class ExpandableView : StackLayout
@@ -109,11 +107,6 @@ namespace Expandable
 
         public TapAnimationType TapAnimationType { get; set; }
 
-        /// <summary>Index of the primary view among the two views (0: above the secondary view).</summary>
-        protected virtual int PrimaryViewIndex => 0;
-
-        protected virtual uint AnimationLength(bool expanding) => expanding ? ExpandAnimationLength : CollapseAnimationLength;
-
         protected static void OnViewChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (ExpandableView)bindable;
@@ -123,7 +116,7 @@ namespace Expandable
             if (view.SecondaryView != null)
             {
                 view.SecondaryView.IsVisible = view.IsExpanded;
-                view.Children.Insert(view.PrimaryViewIndex > 0 ? 0 : view.Children.Count, view.SecondaryView);
+                view.Children.Add(view.SecondaryView);
             }
             var target = view.TouchHandlerView ?? view.PrimaryView;
             if (target == view.tapTarget)
@@ -149,7 +142,7 @@ namespace Expandable
                     view.Opacity = 0;
                     view.IsVisible = true;
                 }
-                var length = AnimationLength(expanding);
+                var length = expanding ? ExpandAnimationLength : CollapseAnimationLength;
                 if (length > 0)
                     await view.FadeTo(expanding ? 1 : 0, length);
                 if (IsExpanded != expanding)
@@ -161,29 +154,13 @@ namespace Expandable
         }
     }
 
-    /// <summary>An expandable view whose header (the primary view) may sit below its content, with the fade optional.</summary>
+    /// <summary>Named only by a style in NewCargoView.2.xaml, which needs these two properties to load.</summary>
     public class Expander : ExpandableView
     {
         public static readonly BindableProperty HeaderPositionProperty =
-            BindableProperty.Create(nameof(HeaderPosition), typeof(int), typeof(Expander), 0, propertyChanged: OnViewChanged);
+            BindableProperty.Create("HeaderPosition", typeof(int), typeof(Expander), 0);
 
         public static readonly BindableProperty IsAnimatedProperty =
-            BindableProperty.Create(nameof(IsAnimated), typeof(bool), typeof(Expander), true);
-
-        public int HeaderPosition
-        {
-            get => (int)GetValue(HeaderPositionProperty);
-            set => SetValue(HeaderPositionProperty, value);
-        }
-
-        public bool IsAnimated
-        {
-            get => (bool)GetValue(IsAnimatedProperty);
-            set => SetValue(IsAnimatedProperty, value);
-        }
-
-        protected override int PrimaryViewIndex => HeaderPosition;
-
-        protected override uint AnimationLength(bool expanding) => IsAnimated ? base.AnimationLength(expanding) : 0;
+            BindableProperty.Create("IsAnimated", typeof(bool), typeof(Expander), true);
     }
 }

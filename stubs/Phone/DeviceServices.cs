@@ -45,5 +45,5 @@ internal sealed class DownloadService : IDownloadService
 
 internal sealed class FirebaseRefresh : IFirebaseRefresh
 {
-    public void UpdateToken() => CrossFirebasePushNotification.Current.RefreshToken();
+    public void UpdateToken() => FirebasePushNotificationManager.Initialize(null, true);
 }

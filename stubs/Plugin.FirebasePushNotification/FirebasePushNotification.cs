@@ -9,12 +9,6 @@ namespace Plugin.FirebasePushNotification.Abstractions
 {
     public class FirebasePushNotificationTokenEventArgs : EventArgs
     {
-        public FirebasePushNotificationTokenEventArgs(string token)
-        {
-            Token = token;
-        }
-
-        public string Token { get; }
     }
 
     public class FirebasePushNotificationDataEventArgs : EventArgs
@@ -33,16 +27,6 @@ namespace Plugin.FirebasePushNotification.Abstractions
         {
         }
     }
-
-    public interface IFirebasePushNotification
-    {
-        string Token { get; }
-        event EventHandler<FirebasePushNotificationTokenEventArgs> OnTokenRefresh;
-        event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationReceived;
-        event EventHandler<FirebasePushNotificationResponseEventArgs> OnNotificationOpened;
-        Task RegisterForPushNotifications();
-        void UnregisterForPushNotifications();
-    }
 }
 
 namespace Plugin.FirebasePushNotification
@@ -52,7 +36,7 @@ namespace Plugin.FirebasePushNotification
         public static FirebasePushNotificationManager Current { get; } = new FirebasePushNotificationManager();
     }
 
-    public class FirebasePushNotificationManager : IFirebasePushNotification
+    public class FirebasePushNotificationManager
     {
         public string Token { get; private set; }
 
@@ -61,14 +45,13 @@ namespace Plugin.FirebasePushNotification
         public event EventHandler<FirebasePushNotificationResponseEventArgs> OnNotificationOpened;
 
         /// <summary>
-        /// Starts the service; resetToken drops the current token, autoRegistration registers (a new token).
+        /// Starts the service and registers; resetToken drops the current token first, so a new one is made.
         /// </summary>
-        public static void Initialize(object context, bool resetToken, bool createDefaultNotificationChannel = true, bool autoRegistration = true)
+        public static void Initialize(object context, bool resetToken)
         {
             if (resetToken)
                 CrossFirebasePushNotification.Current.UnregisterForPushNotifications();
-            if (autoRegistration)
-                CrossFirebasePushNotification.Current.RegisterForPushNotifications();
+            CrossFirebasePushNotification.Current.RegisterForPushNotifications();
         }
 
         public Task RegisterForPushNotifications()
@@ -76,7 +59,7 @@ namespace Plugin.FirebasePushNotification
             if (string.IsNullOrEmpty(Token))
             {
                 Token = Guid.NewGuid().ToString("N");
-                OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(Token));
+                OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs());
             }
             return Task.CompletedTask;
         }
@@ -84,16 +67,6 @@ namespace Plugin.FirebasePushNotification
         public void UnregisterForPushNotifications()
         {
             Token = null;
-        }
-
-        public void RefreshToken()
-        {
-            Initialize(null, true);
-        }
-
-        public void ReceiveNotification(IDictionary<string, object> data)
-        {
-            OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
         }
 
         public void OpenNotification(IDictionary<string, object> data)

@@ -5,9 +5,6 @@ namespace SlideOverKit
 {
     public enum MenuOrientation
     {
-        LeftToRight,
-        RightToLeft,
-        TopToBottom,
         BottomToTop
     }
 

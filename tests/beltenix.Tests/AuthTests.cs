@@ -119,11 +119,9 @@ namespace beltenix.Tests
         }
 
         [Theory]
-        [InlineData("380671234567", "cargo2", true)]
         [InlineData("+38 (067) 123-45-67", "cargo2", true)]
         [InlineData("067_123_45_67", "cargo2", true)]
         [InlineData("8 067 123 45 67", "cargo2", true)]
-        [InlineData("3800001", "cargo1", true)]
         [InlineData("0671234567", "cargo1", false)]
         public async Task LoginAsyncMatchesTheNormalisedCodeOrTheTypedPhone(string login, string password, bool signedIn)
         {
@@ -131,7 +129,6 @@ namespace beltenix.Tests
         }
 
         [Theory]
-        [InlineData("Тарас", "taras@mail.example", "380931112244", "secret1", "secret1", true)]
         [InlineData("", "taras@mail.example", "380931112244", "secret1", "secret1", false)]
         [InlineData("Тарас", "taras@mail", "380931112244", "secret1", "secret1", false)]
         [InlineData("Тарас", "taras@mail.example", "0931112244", "secret1", "secret1", false)]

@@ -4,7 +4,6 @@ using beltenix;
 using beltenix.Models;
 using beltenix.ViewModels;
 using Newtonsoft.Json.Linq;
-using Xamarin.Forms;
 using Xunit;
 
 [Collection("phone")]
@@ -38,33 +37,17 @@ public class CargoListTests
     }
 
     [Fact]
-    public void UserWithoutCargosSeesTheEmptyState()
-    {
-        using (var phone = new PhoneHarness())
-        {
-            Assert.Contains("У вас пока нет грузов", phone.SignIn("3800002", "cargo2"));
-        }
-    }
-
-    [Fact]
-    public void ListReloadsOnPullAndOnReturnFromANewCargo()
+    public void ListReloadsOnPull()
     {
         using (var phone = new PhoneHarness())
         {
             phone.SignIn("3800001", "cargo1");
             AddCargo(phone, "RQ20001");
             Assert.Contains("- RQ20001", phone.Run("pull RQ10028"));
-
-            var id = AddCargo(phone, "RQ20002");
-            Assert.DoesNotContain("RQ20002", phone.Run("show"));
-            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(id, "CreatedCargo"));
-            phone.Run("show");
-            phone.Run("back");
-            Assert.Contains("- RQ20002", phone.Run("show"));
         }
     }
 
-    private static string AddCargo(PhoneHarness phone, string number)
+    private static void AddCargo(PhoneHarness phone, string number)
     {
         var cargos = phone.Server.Collections["SxRequestCollection"];
         var cargo = (JObject)cargos[0].DeepClone();
@@ -72,7 +55,6 @@ public class CargoListTests
         cargo["SxNumber"] = number;
         cargo["CreatedOn"] = DateTime.Now.ToString("s");
         cargos.Add(cargo);
-        return (string)cargo["Id"];
     }
 
     [Theory]

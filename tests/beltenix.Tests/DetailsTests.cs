@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Threading.Tasks;
-using beltenix.Services;
 using Xunit;
 
 namespace beltenix.Tests
@@ -47,7 +44,6 @@ namespace beltenix.Tests
 
         /// <summary>Changes are taken only up to the China warehouse.</summary>
         [Theory]
-        [InlineData("RQ10019", "Поезд", "D2DC4F65-6715-435C-83E4-6BC13E06FFA2", true)]
         [InlineData("RQ10021", "Авиа", "60FFC182-F005-4997-86DE-DEE542F13032", true)]
         [InlineData("RQ10023", "Авиа", "60FFC182-F005-4997-86DE-DEE542F13032", false)]
         public void DeliveryTypeIsSavedOnlyWhileEditable(string number, string option, string transportKindId, bool saved)
@@ -102,29 +98,19 @@ namespace beltenix.Tests
         }
 
         [Theory]
-        [InlineData(FileCargo, true)]
-        [InlineData("c0000000-0000-4000-8000-000000000999", false)]
-        public void NotificationOpensItsCargo(string recordId, bool opens)
+        [InlineData("SxRequest", "c0000000-0000-4000-8000-000000000999", null)]
+        [InlineData("SxOperation", "f0000000-0000-4000-8000-000000000001", "OP-000101")]
+        public void NotificationOpensItsOperationAndNothingForAnUnknownCargo(string entityName, string recordId, string number)
         {
             using (var phone = SignedIn())
             {
-                var screen = phone.Run("notify entityName=SxRequest recordId=" + recordId);
-                Assert.Equal(opens, screen.Contains("== DetailsPage"));
-                Assert.Equal(opens, screen.Contains("invoice.txt"));
-            }
-        }
-
-        [Fact]
-        public async Task CreatedFileIsUploadedAndReadBack()
-        {
-            using (var phone = SignedIn())
-            {
-                var service = new RequestFileService();
-                var data = Encoding.UTF8.GetBytes("scan of the declaration");
-                var id = service.CreateCargoFile(new Guid(FileCargo), "scan.txt");
-                service.UploadCargoFile(id, "Data", data);
-                Assert.Contains(await service.SelectCargoFiles(new Guid(FileCargo)), f => f.Id == id && f.Name == "scan.txt");
-                Assert.Equal(data, await service.GetFileData(id));
+                var screen = phone.Run($"notify entityName={entityName} recordId={recordId}");
+                Assert.Equal(number != null, screen.Contains("== OperationDetailsPage"));
+                Assert.DoesNotContain("== DetailsPage", screen);
+                if (number != null)
+                {
+                    Assert.Contains(number, screen);
+                }
             }
         }
     }

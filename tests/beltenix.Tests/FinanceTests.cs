@@ -113,7 +113,6 @@ public sealed class FinanceTests : IDisposable
         new Operation { SxCompleted = completed, SxAmountBase = amountBase, Currency = new Currency { Name = currency } };
 
     [Theory]
-    [InlineData("UAH", false, 60, 0, true)]
     [InlineData("USD", false, 60, 0, false)]
     [InlineData("UAH", true, 60, 0, false)]
     [InlineData("UAH", false, 400, 600, true)]

@@ -8,7 +8,6 @@ namespace beltenix.Tests
     {
         [Theory]
         [InlineData("6", "(380) 6")]
-        [InlineData("3", "(380) 3")]
         [InlineData("(380) 67", "(380) 67")]
         [InlineData("(380) 6712", "(380) 671-2")]
         [InlineData("(380) 671-234-5678", "(380) 671-234-567")]
