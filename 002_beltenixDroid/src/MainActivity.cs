@@ -22,6 +22,11 @@ namespace beltenix.Droid
             Rg.Plugins.Popup.Popup.Init(this);
             UserDialogs.Init(this);
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
+            // After Forms, as their READMEs ask: the tab view's carousel and the pull-to-refresh layout.
+            CarouselView.FormsPlugin.Android.CarouselViewRenderer.Init();
+            Refractored.XamForms.PullToRefresh.Droid.PullToRefreshLayoutRenderer.Init();
+            // Loads the assembly whose effect shows Xam.Plugin.PopupMenu (its Android sample calls it too).
+            Xam.Plugin.Droid.PopupEffect.Init();
 
             DependencyService.Register<DownloadService>();
             DependencyService.Register<FirebaseRefresh>();

@@ -15,6 +15,7 @@ using beltenix.Droid.Renderers;
 using beltenix.Extensions;
 using beltenix.Views;
 using Xamarin.Forms;
+using static beltenix.Droid.Helpers.TabbedPage.MeasureSpecFactory;
 using static beltenix.Droid.Helpers.TabbedPage.ResourceManagerEx;
 using Xamarin.Forms.Platform.Android;
 using android = Android;
@@ -144,6 +145,21 @@ namespace beltenix.Droid.Renderers
             base.OnDetachedFromWindow();
 
             _pageController.SendDisappearing();
+        }
+
+        /// <summary>
+        /// The bar, which holds the frame with the current page, fills the renderer. The frame's area
+        /// above the tabs becomes the page's Forms bounds, which base.OnLayout then applies to the
+        /// page's native view.
+        /// </summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int width = r - l;
+            int height = b - t;
+            _bottomBar.Measure(MakeMeasureSpec(width, MeasureSpecMode.Exactly), MakeMeasureSpec(height, MeasureSpecMode.Exactly));
+            _bottomBar.Layout(0, 0, width, height);
+            ((Xamarin.Forms.IPageController)Element).ContainerArea = new Rectangle(0, 0, Context.FromPixels(width), Context.FromPixels(_frameLayout.Height));
+            base.OnLayout(changed, l, t, r, b);
         }
 
         protected override void OnElementChanged(ElementChangedEventArgs<RootPage> e)
