@@ -69,7 +69,8 @@ public sealed class Phone : IDisposable
 
     private void Main(TaskCompletionSource<string> started)
     {
-        SynchronizationContext.SetSynchronizationContext(main);
+        var context = new CommandContext(main);
+        SynchronizationContext.SetSynchronizationContext(context);
         try
         {
             Device.PlatformServices = services = new PlatformServices(main, uri => notes.Add("[open] " + uri));
@@ -108,7 +109,7 @@ public sealed class Phone : IDisposable
         {
             notes.Add("!! " + e);
         }
-        started.SetResult(Settle(0));
+        started.SetResult(Settle(context));
         while (!quit)
         {
             RunItem(main.Take(Timeout.Infinite));
@@ -133,7 +134,8 @@ public sealed class Phone : IDisposable
 
     private string Execute(string command)
     {
-        var running = main.Operations;
+        var context = new CommandContext(main);
+        SynchronizationContext.SetSynchronizationContext(context);
         var verb = command.Split(' ')[0];
         var rest = command.Substring(verb.Length).Trim();
         string error = null;
@@ -175,7 +177,7 @@ public sealed class Phone : IDisposable
         {
             notes.Add("!! " + e.GetType().Name + ": " + e.Message);
         }
-        var screen = Settle(running);
+        var screen = Settle(context);
         return error == null ? screen : error + "\n" + screen;
     }
 
@@ -400,7 +402,7 @@ public sealed class Phone : IDisposable
     /// while, longer while async handlers started by this command still run (unless a dialog waits for
     /// the user); sends page and list-row appearing as the screen changes; then the screen.
     /// </summary>
-    private string Settle(int running)
+    private string Settle(CommandContext context)
     {
         var cap = Stopwatch.StartNew();
         var quiet = Stopwatch.StartNew();
@@ -412,8 +414,7 @@ public sealed class Phone : IDisposable
             {
                 quiet.Restart();
             }
-            running = Math.Min(running, main.Operations);
-            if (quiet.ElapsedMilliseconds >= (main.Operations > running && dialogs.Count == 0 ? BusyMs : QuietMs))
+            if (quiet.ElapsedMilliseconds >= (context.Operations > 0 && dialogs.Count == 0 ? BusyMs : QuietMs))
             {
                 var appearing = Build(false).Appearing;
                 if (appearing.Count == 0)

@@ -13,11 +13,10 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-/// <summary>The main (UI) thread's queue; also its SynchronizationContext, so awaits resume on it.</summary>
-internal sealed class MainLoop : SynchronizationContext
+/// <summary>The main (UI) thread's queue.</summary>
+internal sealed class MainLoop
 {
     private readonly Queue<(Action Action, bool Timer)> queue = new Queue<(Action, bool)>();
-    private int operations;
     public Thread Thread;
 
     public void Post(Action action, bool timer = false)
@@ -28,17 +27,6 @@ internal sealed class MainLoop : SynchronizationContext
             Monitor.Pulse(queue);
         }
     }
-
-    public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
-
-    public override SynchronizationContext CreateCopy() => this;
-
-    /// <summary>Async void methods started on the main thread and not yet finished (event handlers, commands).</summary>
-    public int Operations => Volatile.Read(ref operations);
-
-    public override void OperationStarted() => Interlocked.Increment(ref operations);
-
-    public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 
     /// <summary>The next queued action, waiting up to <paramref name="wait"/> ms for one; null if none came.</summary>
     public (Action Action, bool Timer)? Take(int wait)
@@ -52,6 +40,30 @@ internal sealed class MainLoop : SynchronizationContext
             return queue.Count > 0 ? queue.Dequeue() : ((Action, bool)?)null;
         }
     }
+}
+
+/// <summary>
+/// The main thread's SynchronizationContext while one command runs, so awaits resume on the main queue.
+/// It counts the async void methods (event handlers, commands) started under it and not yet finished:
+/// a command waits for its own, not for one an earlier command left running (a picker's spinner ends
+/// only at the end of its turn, after the picker has closed).
+/// </summary>
+internal sealed class CommandContext : SynchronizationContext
+{
+    private readonly MainLoop main;
+    private int operations;
+
+    public CommandContext(MainLoop main) => this.main = main;
+
+    public int Operations => Volatile.Read(ref operations);
+
+    public override void Post(SendOrPostCallback d, object state) => main.Post(() => d(state));
+
+    public override SynchronizationContext CreateCopy() => this;
+
+    public override void OperationStarted() => Interlocked.Increment(ref operations);
+
+    public override void OperationCompleted() => Interlocked.Decrement(ref operations);
 }
 
 internal sealed class PlatformServices : IPlatformServices
