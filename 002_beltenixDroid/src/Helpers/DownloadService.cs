@@ -44,8 +44,10 @@ namespace beltenix.Droid.Helpers
                         break;
                     case ".jpg":
                     case ".jpeg":
-                    case ".png":
                         mimeType = "image/jpeg";
+                        break;
+                    case ".png":
+                        mimeType = "image/png";
                         break;
                     default:
                         mimeType = "*/*";

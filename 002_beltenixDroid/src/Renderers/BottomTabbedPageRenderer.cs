@@ -38,10 +38,11 @@ namespace beltenix.Droid.Renderers
         private IDictionary<Page, BottomBarBadge> _badges;
 
         /// <summary>
-        /// Set only for the last tab, half a second after it is selected. A reselect of that tab
-        /// before then does nothing.
+        /// Set only for the last tab, half a second after it is selected, unless another selection
+        /// came meanwhile. A reselect of that tab before then does nothing.
         /// </summary>
         private bool isPageLoaded;
+        private int tabSelections;
 
         public BottomTabbedPageRenderer(Context context) : base(context)
         {
@@ -58,12 +59,14 @@ namespace beltenix.Droid.Renderers
 
             Element.CurrentPage = Element.Children[position];
 
+            var selection = System.Threading.Interlocked.Increment(ref tabSelections);
             if (position == Element.Children.Count - 1)
             {
                 new Task(() =>
                 {
                     System.Threading.Thread.Sleep(500);
-                    isPageLoaded = true;
+                    if (selection == System.Threading.Volatile.Read(ref tabSelections))
+                        isPageLoaded = true;
                 }).Start();
             }
             else

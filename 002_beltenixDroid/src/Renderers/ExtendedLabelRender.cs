@@ -26,10 +26,12 @@ namespace beltenix.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            // The cast relies on this renderer being registered only for ExtendedLabel.
+            // The cast relies on this renderer being registered only for ExtendedLabel. A detached
+            // renderer (no new element) has nothing to update.
             var label = (ExtendedLabel)Element;
             var control = Control;
-            UpdateUi(label, control);
+            if (label != null)
+                UpdateUi(label, control);
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

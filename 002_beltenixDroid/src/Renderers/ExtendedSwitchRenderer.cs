@@ -26,7 +26,8 @@ namespace beltenix.Droid.Renderers
 
         protected override void Dispose(bool disposing)
         {
-            Control.CheckedChange -= OnCheckedChange;
+            if (Control != null)
+                Control.CheckedChange -= OnCheckedChange;
             base.Dispose(disposing);
         }
 
@@ -46,8 +47,9 @@ namespace beltenix.Droid.Renderers
                 {
                     Control.ThumbDrawable.SetColorFilter(greyColor, PorterDuff.Mode.SrcAtop);
                 }
-                // The handler is added only when a control exists. Dispose removes the same
-                // handler.
+                // The handler is added only when a control exists, once however often the element
+                // changes. Dispose removes the same handler.
+                Control.CheckedChange -= OnCheckedChange;
                 Control.CheckedChange += OnCheckedChange;
             }
         }
