@@ -122,11 +122,10 @@ namespace beltenix
                     // Any other name, including the empty default, opens nothing.
                     switch (entityName)
                     {
-                        case "SxRequest":
+                        // An empty or malformed recordId opens nothing, as an unknown name does.
+                        case "SxRequest" when Guid.TryParse(recordId, out var requestId):
                             CargoService requestService = new CargoService();
-                            // An empty or malformed recordId makes the Guid constructor throw
-                            // before any lookup is made.
-                            Cargo cargo = await requestService.GetCargoById(new Guid(recordId));
+                            Cargo cargo = await requestService.GetCargoById(requestId);
                             // A null result means no page is opened for this notification.
                             if (cargo != null)
                             {
@@ -134,9 +133,9 @@ namespace beltenix
                                       new DetailsPage(cargo));
                             }
                             break;
-                        case "SxOperation":
+                        case "SxOperation" when Guid.TryParse(recordId, out var operationId):
                             OperationsService operationService = new OperationsService();
-                            Operation operation = await operationService.GetOperationById(new Guid(recordId));
+                            Operation operation = await operationService.GetOperationById(operationId);
                             if (operation != null)
                             {
                                 await Application.Current.MainPage.Navigation.PushAsync(

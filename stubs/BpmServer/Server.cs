@@ -144,7 +144,7 @@ namespace BpmServer
             {
                 try
                 {
-                    Error(response, ex is FormatException || ex is JsonException || ex is System.Xml.XmlException ? 400 : 500, ex.Message);
+                    Error(response, ex is FormatException || ex is JsonException || ex is System.Text.Json.JsonException || ex is System.Xml.XmlException ? 400 : 500, ex.Message);
                 }
                 catch (Exception)
                 {
@@ -159,8 +159,10 @@ namespace BpmServer
             }
         }
 
+        /// <summary>The body must be strict JSON (no trailing comma), as the real service reads it.</summary>
         private void Login(byte[] body, HttpListenerResponse response)
         {
+            System.Text.Json.JsonDocument.Parse(body).Dispose();
             var credentials = ParseJson(body);
             var name = (string)credentials["UserName"] ?? "";
             if (!users.TryGetValue(name, out var password) || password != (string)credentials["UserPassword"])
@@ -365,7 +367,7 @@ namespace BpmServer
             return result;
         }
 
-        /// <summary>Query options split at '&amp;' outside quotes (the app sends "&amp;&amp;", "?&amp;", "$filter = x").</summary>
+        /// <summary>Query options split at '&amp;' outside quotes (the app sends "&amp;&amp;" and "?&amp;"); a name is taken as written.</summary>
         private static Dictionary<string, string> Options(string query)
         {
             var options = new Dictionary<string, string>();
@@ -387,7 +389,7 @@ namespace BpmServer
                 var i = text.IndexOf('=');
                 if (i > 0)
                 {
-                    options[text.Substring(0, i).Trim()] = text.Substring(i + 1).Trim();
+                    options[text.Substring(0, i)] = text.Substring(i + 1).Trim();
                 }
                 part.Clear();
             }

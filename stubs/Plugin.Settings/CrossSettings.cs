@@ -13,6 +13,7 @@ namespace Plugin.Settings.Abstractions
         string GetValueOrDefault(string key, string defaultValue, string fileName = null);
         DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null);
         bool AddOrUpdateValue(string key, string value, string fileName = null);
+        bool AddOrUpdateValue(string key, DateTime value, string fileName = null);
         void Remove(string key, string fileName = null);
         void Clear(string fileName = null);
         bool Contains(string key, string fileName = null);
@@ -74,6 +75,11 @@ namespace Plugin.Settings
                 Write(values, fileName);
                 return true;
             }
+        }
+
+        public bool AddOrUpdateValue(string key, DateTime value, string fileName = null)
+        {
+            return AddOrUpdateValue(key, value.ToString("O", CultureInfo.InvariantCulture), fileName);
         }
 
         public void Remove(string key, string fileName = null)

@@ -25,6 +25,17 @@ namespace beltenix.Tests
         }
 
         [Fact]
+        public void StartWithoutTheServerShowsNoConnection()
+        {
+            using (var h = new PhoneHarness())
+            {
+                Assert.DoesNotContain("Нет соединения с Интернетом", h.Screen);
+                h.Server.Stop();
+                Assert.Contains("Нет соединения с Интернетом", h.Restart());
+            }
+        }
+
+        [Fact]
         public void SignInRefusesAnEmptyFieldAndAWrongPassword()
         {
             using (var h = new PhoneHarness())
@@ -54,6 +65,24 @@ namespace beltenix.Tests
             }
         }
 
+        [Theory]
+        [InlineData("ContactCollection")]
+        [InlineData("AccountCollection")]
+        public void SignUpReportsAContactOrAccountTheServerDidNotCreate(string collection)
+        {
+            using (var h = new PhoneHarness())
+            {
+                h.Run("tap Зарегистрироваться");
+                h.Run("type NameEntry Тарас Шевчук");
+                h.Run("type EmailEntry taras@mail.example");
+                h.Run("type PhoneEntry 380931112244");
+                h.Run("type PasswordEntry secret1");
+                h.Run("type RepeatPasswordEntry secret1");
+                h.Server.Collections.Remove(collection);
+                Assert.Contains("Произошла ошибка!", h.Until("tap btnaccept", "Произошла ошибка!", "Спасибо"));
+            }
+        }
+
         [Fact]
         public void RecoveredPasswordSignsIn()
         {
@@ -62,8 +91,12 @@ namespace beltenix.Tests
                 h.Run("tap Забыли пароль?");
                 h.Run("type Телефон (380) 671234567");
                 h.Until("tap Отправить", "Код из СМС");
-                var sms = (string)h.Server.Collections["AccountCollection"].Single(a => (string)a["Phone"] == "380671234567")["SxKey"];
-                h.Run("type Код из СМС " + sms);
+                var account = h.Server.Collections["AccountCollection"].Single(a => (string)a["Phone"] == "380671234567");
+                h.Run("type Код из СМС " + (string)account["SxKey"]);
+                h.Run("type Новый пароль fre#h1");
+                h.Run("type Повторите пароль fre#h1");
+                Assert.DoesNotContain("сохранен", h.Run("tap Продолжить"));
+                Assert.Equal("cargo2", (string)account["SxTrackPass"]);
                 h.Run("type Новый пароль fresh1");
                 h.Run("type Повторите пароль fresh1");
                 Assert.Contains("Ваш новый пароль успешно сохранен", h.Until("tap Продолжить", "сохранен"));

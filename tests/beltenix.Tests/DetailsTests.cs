@@ -99,12 +99,14 @@ namespace beltenix.Tests
 
         [Theory]
         [InlineData("SxRequest", "c0000000-0000-4000-8000-000000000999", null)]
+        [InlineData("SxRequest", "", null)]
         [InlineData("SxOperation", "f0000000-0000-4000-8000-000000000001", "OP-000101")]
         public void NotificationOpensItsOperationAndNothingForAnUnknownCargo(string entityName, string recordId, string number)
         {
             using (var phone = SignedIn())
             {
                 var screen = phone.Run($"notify entityName={entityName} recordId={recordId}");
+                Assert.DoesNotContain("!!", screen);
                 Assert.Equal(number != null, screen.Contains("== OperationDetailsPage"));
                 Assert.DoesNotContain("== DetailsPage", screen);
                 if (number != null)

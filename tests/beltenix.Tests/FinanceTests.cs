@@ -84,16 +84,29 @@ public sealed class FinanceTests : IDisposable
         Assert.Null(phone.Server.Find("SxOperationCollection", Op104)["SxConfirmed"]);
     }
 
+    /// <summary>On a phone whose clock is east of UTC, the payment date still goes out in UTC.</summary>
     [Fact]
     public void SuccessUrl_FinishesEachPaidOperation()
     {
-        PayTwo();
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+        TimeZoneInfo.ClearCachedData();
+        try
+        {
+            PayTwo();
 
-        Device.BeginInvokeOnMainThread(() => PaymentPage.FindByName<PaymentWebView>("PaymentWebView").CurrentUrl = "http://127.0.0.1/checkout/success/");
-        var screen = phone.Until("show", "== FinancialOperationsView");
+            Device.BeginInvokeOnMainThread(() => PaymentPage.FindByName<PaymentWebView>("PaymentWebView").CurrentUrl = "http://127.0.0.1/checkout/success/");
+            var screen = phone.Until("show", "== FinancialOperationsView");
 
-        Assert.Contains("== FinancialOperationsView", screen);
-        Assert.All(new[] { Op104, Op107 }, id => Assert.True((bool)phone.Server.Find("SxOperationCollection", id)["SxConfirmed"]));
+            Assert.Contains("== FinancialOperationsView", screen);
+            Assert.All(new[] { Op104, Op107 }, id => Assert.True((bool)phone.Server.Find("SxOperationCollection", id)["SxConfirmed"]));
+            Assert.All(new[] { Op104, Op107 }, id => Assert.InRange((DateTime)phone.Server.Find("SxOperationCollection", id)["SxPaymentDate"], DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]

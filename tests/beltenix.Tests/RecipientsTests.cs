@@ -60,6 +60,14 @@ namespace beltenix.Tests
         }
 
         [Fact]
+        public async Task StreetBranchAndCityAreFoundById()
+        {
+            Assert.Equal("Антоновича", (await new StreetService().FindStreet("c4000000-0000-4000-8000-000000000002")).Name);
+            Assert.Equal("Отделение №5", (await new MeestBranchService().FindMeestBranch("c5000000-0000-4000-8000-000000000002")).Name);
+            Assert.Equal("Львов", (await new CityService().GetCityInfo("c1000000-0000-4000-8000-000000000002")).Name);
+        }
+
+        [Fact]
         public void EditedRecipientKeepsTheChange()
         {
             Run("tap Мария Петренко", "type NameEntry Мария Коваль", "type HouseEntry 30", "tap Сохранить");

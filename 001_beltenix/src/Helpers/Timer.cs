@@ -52,5 +52,13 @@ namespace beltenix.Helpers
                 return false;
             });
         }
+
+        /// <summary>
+        /// Ends the count: no more ticks, actions or OnCompleted.
+        /// </summary>
+        public void Stop()
+        {
+            run++;
+        }
     }
 }

@@ -23,9 +23,10 @@ namespace beltenix.Models
             this.IsLogged = false;
             this.UserId = string.Empty;
 
+            // Cookie is assigned before IsConnected, as in the constructor below.
             AuthorizationService serv = new AuthorizationService();
-            this.IsConnected = serv.IsConnected;
             this.Cookie = serv.GetCookie;
+            this.IsConnected = serv.IsConnected;
         }
 
         /// <summary>

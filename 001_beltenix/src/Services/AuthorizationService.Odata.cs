@@ -85,7 +85,7 @@ namespace beltenix.Services
             {
                 try
                 {
-                    HttpContent content = new StringContent("{\"UserName\":\"" + Constants.bpmuser + "\",\"UserPassword\":\"" + Constants.bpmpassword + "\",}", Encoding.UTF8, "application/json");
+                    HttpContent content = new StringContent("{\"UserName\":\"" + Constants.bpmuser + "\",\"UserPassword\":\"" + Constants.bpmpassword + "\"}", Encoding.UTF8, "application/json");
                     var request = new HttpRequestMessage(HttpMethod.Post, Constants.authServiceUri)
                     {
                         Content = content

@@ -24,9 +24,9 @@ namespace beltenix.Services
                 var separator = !string.IsNullOrEmpty(searchRequest) && !string.IsNullOrEmpty(branches) ? " and " : "";
                 var filter = "";
                 if (!string.IsNullOrEmpty(searchRequest) || !string.IsNullOrEmpty(branches))
-                    filter = $"$filter = " + searchRequest + separator + branches;
+                    filter = $"$filter=" + searchRequest + separator + branches;
 
-                var query = string.Format($"SxCityMeestCollection?{filter}&$orderby=Name&$skip={skip}&$top={take}&$expand=SxRegionMeest,SxStateMeest");
+                var query = $"SxCityMeestCollection?{filter}&$orderby=Name&$skip={skip}&$top={take}&$expand=SxRegionMeest,SxStateMeest";
                 var feedMetadata = (await restService.GetAsync<BpmDataContainer<System.Collections.Generic.List<City>>>(query)).Data;
                 return feedMetadata.Result;
                 }
@@ -40,7 +40,7 @@ namespace beltenix.Services
         {
             try
             {
-                var query = string.Format($"SxCityMeestCollection?$filter = Id eq guid'{cityId}' &$expand=SxRegionMeest,SxStateMeest");
+                var query = string.Format($"SxCityMeestCollection?$filter=Id eq guid'{cityId}' &$expand=SxRegionMeest,SxStateMeest");
                 var feedMetadata = (await restService.GetAsync<BpmDataContainer<List<City>>>(query)).Data;
                 return feedMetadata.Result.FirstOrDefault();
             }

@@ -49,7 +49,7 @@ namespace beltenix.Services
         {
             try
             {
-                var requestUri = $"SxBranchMeestCollection?$filter = Id eq guid'{meestBranchId}'";
+                var requestUri = $"SxBranchMeestCollection?$filter=Id eq guid'{meestBranchId}'";
 
                 var response = await restService.GetAsync<BpmDataContainer<List<MeestBranch>>>(requestUri);
 
@@ -57,7 +57,7 @@ namespace beltenix.Services
             }
             catch (Exception)
             {
-                return new MeestBranch();
+                return null;
             }
         }
         #endregion

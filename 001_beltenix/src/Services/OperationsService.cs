@@ -67,7 +67,7 @@ namespace beltenix.Services
             try
             {
                 var requestModel =
-                    new { SxLaunchedTransactionId = Constants.SuperuserId, SxProcRun = true, SxConfirmed = true, SxPaymentDate = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ssZ") };
+                    new { SxLaunchedTransactionId = Constants.SuperuserId, SxProcRun = true, SxConfirmed = true, SxPaymentDate = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ") };
                 await restService.PutAsync($"SxOperationCollection(guid'{operationId.ToString()}')", requestModel);
 
                 return true;

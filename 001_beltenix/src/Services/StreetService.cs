@@ -47,7 +47,7 @@ namespace beltenix.Services
         {
             try
             {
-                var requestUri = $"SxMeestStreetCollection?$filter = Id eq guid'{streetId}'";
+                var requestUri = $"SxMeestStreetCollection?$filter=Id eq guid'{streetId}'";
 
                 var response = await restService.GetAsync<BpmDataContainer<List<Street>>>(requestUri);
 
@@ -55,7 +55,7 @@ namespace beltenix.Services
             }
             catch (Exception)
             {
-                return new Street();
+                return null;
             }
         }
         #endregion

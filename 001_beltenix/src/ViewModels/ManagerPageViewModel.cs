@@ -78,6 +78,7 @@ namespace beltenix.ViewModels
                 }
                 catch (Exception)
                 {
+                    UserDialogs.Instance.Toast("Произошла ошибка!");
                 }
             }
         }

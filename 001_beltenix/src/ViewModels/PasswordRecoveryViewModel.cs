@@ -117,9 +117,10 @@ namespace beltenix.ViewModels
                     }
                     break;
                 case EPassRecoveryConditions.EnterNewPass:
-                    // All four fields must be present and both passwords must match before any
-                    // network call. Otherwise the error labels are shown instead.
-                    if (NewPassword == RepeatNewPassword && !string.IsNullOrEmpty(NewPassword) && !string.IsNullOrEmpty(RepeatNewPassword) && !string.IsNullOrEmpty(PhoneNumber) && !string.IsNullOrEmpty(SmsCode))
+                    // All four fields must be present, both passwords must match and fit the full
+                    // password pattern before any network call. Otherwise the error labels are shown instead.
+                    if (NewPassword == RepeatNewPassword && !string.IsNullOrEmpty(NewPassword) && !string.IsNullOrEmpty(RepeatNewPassword) && !string.IsNullOrEmpty(PhoneNumber) && !string.IsNullOrEmpty(SmsCode)
+                        && Regex.IsMatch(NewPassword, Constants.PasswordRegExpressionFull))
                     {
                         if (await ResetPasswordRequest())
                         {
@@ -208,11 +209,12 @@ namespace beltenix.ViewModels
         }
 
         /// <summary>
-        /// Each call creates a new Timer. The previous one is not stopped, so repeated failures can
-        /// leave earlier countdowns running.
+        /// Each call stops the previous Timer and creates a new one, so repeated failures leave
+        /// only the newest countdown running.
         /// </summary>
         void StartTimer(int secondsAmount, Action<int> onCountdownTicked, Action onCountdownCompleted, Action onSecondReached = null, int middleActionSecond = -1)
         {
+            _timer?.Stop();
             _timer = new Timer();
             _timer.OnTicked += onCountdownTicked;
             _timer.OnCompleted += onCountdownCompleted;

@@ -47,8 +47,8 @@ namespace beltenix.Views
         }
 
         /// <summary>
-        /// Runs the whole sign-in inside one busy dialog; the outer catch swallows every failure,
-        /// so a thrown login or navigation error just closes the dialog with no message.
+        /// Runs the whole sign-in inside one busy dialog; the outer catch turns a thrown login or
+        /// navigation error into an error message.
         /// </summary>
         async System.Threading.Tasks.Task Check()
         {
@@ -63,7 +63,7 @@ namespace beltenix.Views
                     }
                     // Success is judged from the shared Connection's UserId, not from the
                     // LoginAsync result, so a failed login still proceeds here if UserId was set
-                    // earlier; a missing "Connection" entry throws and is swallowed.
+                    // earlier; a missing "Connection" entry throws and is reported below.
                     if ((Application.Current.Properties["Connection"] as Connection).UserId != "")
                     {
                         (Application.Current.Properties["Connection"] as Connection).IsLogged = true;
@@ -101,6 +101,7 @@ namespace beltenix.Views
             }
             catch (Exception)
             {
+                UserDialogs.Instance.Alert("Произошла ошибка!", "Ошибка", "OK");
             }
         }
 

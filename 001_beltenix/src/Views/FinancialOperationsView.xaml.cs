@@ -64,10 +64,12 @@ namespace beltenix.Views
                         vm.UnpaidOperationsPullToRefresh = true;
                         break;
                     case "Оплатить выбранные операции":
-                        // Selection is cleared after the pay call returns; radio buttons stay
-                        // visible and pull-to-refresh stays off here.
+                        // Selection is cleared after the pay call returns, and selection mode is
+                        // left as "Отменить выбор" leaves it.
                         vm.PaySelectedOperations();
+                        vm.RadioButtonsVisibility = false;
                         vm.CancelSelection();
+                        vm.UnpaidOperationsPullToRefresh = true;
                         popupMenu.ItemsSource = new List<string>
                         {
                             "Выбрать несколько операций"

@@ -38,9 +38,8 @@ namespace beltenix.Views
             // Index 2 is the operations tab only while the Children.Add order above is kept;
             // reordering tabs moves the badge.
             Children[2].SetBadgeColor(Color.FromHex("#F44336"));
-            // ContinueWith reads Result, so a failed fetch surfaces as an exception inside the
-            // continuation, not here.
-            operationsService.GetUserOperations().ContinueWith(obj => { SetBadgeCount(obj.Result); });
+            // The fetch returns an empty list on failure; the badge is set on the main thread.
+            operationsService.GetUserOperations().ContinueWith(obj => { Device.BeginInvokeOnMainThread(() => SetBadgeCount(obj.Result)); });
             ActiveIconColor = Color.Black;
             NavigationPage.SetHasNavigationBar(this, false);
             BarBackgroundColor = Color.White;
@@ -59,7 +58,7 @@ namespace beltenix.Views
             // A payment triggers a fresh fetch instead of trusting a passed list.
             MessagingCenter.Subscribe<object>(this, "UnpaidCargoOperationsAmountUpdatePaid", obj =>
             {
-                operationsService.GetUserOperations().ContinueWith(result => { SetBadgeCount(result.Result); });
+                operationsService.GetUserOperations().ContinueWith(result => { Device.BeginInvokeOnMainThread(() => SetBadgeCount(result.Result)); });
             });
         }
 

@@ -88,7 +88,7 @@ namespace beltenix.Views
 
             HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
             Stream stream = request.EndGetRequestStream(asynchronousResult);
-            using (XmlWriter writer = XmlWriter.Create(stream))
+            using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { CloseOutput = true }))
             {
                 entry.WriteTo(writer);
             }
@@ -100,22 +100,24 @@ namespace beltenix.Views
             try
             {
                 HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
-                WebResponse response = request.EndGetResponse(asynchronousResult);
-
-                if (((HttpWebResponse)response).StatusCode == HttpStatusCode.Created)
+                using (WebResponse response = request.EndGetResponse(asynchronousResult))
                 {
-                    foreach (XElement el in XDocument.Load(((HttpWebResponse)response).GetResponseStream()).Descendants(Constants.atom + "entry"))
+                    if (((HttpWebResponse)response).StatusCode == HttpStatusCode.Created)
                     {
-                        Id = new Guid(el.Element(Constants.atom + "content").
-                                                         Element(Constants.dsmd + "properties").
-                                                         Element(Constants.ds + "Id").Value);
-                    }
-                    AddAccount();
+                        foreach (XElement el in XDocument.Load(((HttpWebResponse)response).GetResponseStream()).Descendants(Constants.atom + "entry"))
+                        {
+                            Id = new Guid(el.Element(Constants.atom + "content").
+                                                             Element(Constants.dsmd + "properties").
+                                                             Element(Constants.ds + "Id").Value);
+                        }
+                        AddAccount();
 
+                    }
                 }
             }
             catch (Exception)
             {
+                UserDialogs.Instance.Alert("Произошла ошибка!", "Ошибка!", "OK");
             }
         }
 
@@ -152,7 +154,7 @@ namespace beltenix.Views
 
             HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
             Stream stream = request.EndGetRequestStream(asynchronousResult);
-            using (XmlWriter writer = XmlWriter.Create(stream))
+            using (XmlWriter writer = XmlWriter.Create(stream, new XmlWriterSettings { CloseOutput = true }))
             {
                 entry.WriteTo(writer);
             }
@@ -165,19 +167,20 @@ namespace beltenix.Views
             try
             {
                 HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
-                WebResponse response = request.EndGetResponse(asynchronousResult);
-
-                if (((HttpWebResponse)response).StatusCode == HttpStatusCode.Created)
+                using (WebResponse response = request.EndGetResponse(asynchronousResult))
                 {
-                    Device.BeginInvokeOnMainThread(async () => {
-                        await DisplayAlert("", "Спасибо за регистрацию, теперь Вы можете выполнить вход используя " + PhoneEntry.Text + " как логин", "OK");
-                        await Navigation.PopAsync();
-                    });
+                    if (((HttpWebResponse)response).StatusCode == HttpStatusCode.Created)
+                    {
+                        Device.BeginInvokeOnMainThread(async () => {
+                            await DisplayAlert("", "Спасибо за регистрацию, теперь Вы можете выполнить вход используя " + PhoneEntry.Text + " как логин", "OK");
+                            await Navigation.PopAsync();
+                        });
+                    }
                 }
             }
             catch (Exception)
             {
-              
+                UserDialogs.Instance.Alert("Произошла ошибка!", "Ошибка!", "OK");
             }
         }
 

@@ -149,7 +149,7 @@ namespace beltenix.Services.CookieManager
                         var login = settings.GetValueOrDefault(LoginCredential, string.Empty);
                         var password = settings.GetValueOrDefault(PasswordCredential, string.Empty);
 
-                        ReauthCookies(login, password);
+                        ReauthCookies(login, password).Wait();
                     }
 
                     var deserializedContainer = JsonConvert.DeserializeObject<CookieContainer>(settings.GetValueOrDefault(CookieInformationKey, string.Empty));
@@ -170,11 +170,11 @@ namespace beltenix.Services.CookieManager
         }
 
         /// <summary>
-        /// Reauthenticates the cookies.
+        /// Reauthenticates the cookies, then saves them with the time of the login.
         /// </summary>
         /// <param name="login">User login.</param>
         /// <param name="password">User password.</param>
-        async void ReauthCookies(string login, string password)
+        async System.Threading.Tasks.Task ReauthCookies(string login, string password)
         {
             var container = new CookieContainer();
 
@@ -187,13 +187,15 @@ namespace beltenix.Services.CookieManager
             {
                 try
                 {
-                    HttpContent content = new StringContent("{\"UserName\":" + JsonConvert.ToString(login) + ",\"UserPassword\":" + JsonConvert.ToString(password) + ",}", Encoding.UTF8, "application/json");
+                    HttpContent content = new StringContent("{\"UserName\":" + JsonConvert.ToString(login) + ",\"UserPassword\":" + JsonConvert.ToString(password) + "}", Encoding.UTF8, "application/json");
                     var request = new HttpRequestMessage(HttpMethod.Post, Constants.authServiceUri) { Content = content };
                     var response = await client.SendAsync(request).ConfigureAwait(false);
 
                     if (response.IsSuccessStatusCode)
                     {
                         var contents = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                        SaveCredentials(container);
+                        settings.AddOrUpdateValue(CookiesAuthorizationTimeKey, DateTime.Now);
                     }
                 }
                 catch (Exception e)
