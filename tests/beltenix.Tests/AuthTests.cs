@@ -47,17 +47,22 @@ namespace beltenix.Tests
             }
         }
 
+        private static void FillSignUp(PhoneHarness h)
+        {
+            h.Run("tap Зарегистрироваться");
+            h.Run("type NameEntry Тарас Шевчук");
+            h.Run("type EmailEntry taras@mail.example");
+            h.Run("type PhoneEntry 380931112244");
+            h.Run("type PasswordEntry secret1");
+            h.Run("type RepeatPasswordEntry secret1");
+        }
+
         [Fact]
         public void SignUpThenSignIn()
         {
             using (var h = new PhoneHarness())
             {
-                h.Run("tap Зарегистрироваться");
-                h.Run("type NameEntry Тарас Шевчук");
-                h.Run("type EmailEntry taras@mail.example");
-                h.Run("type PhoneEntry 380931112244");
-                h.Run("type PasswordEntry secret1");
-                h.Run("type RepeatPasswordEntry secret1");
+                FillSignUp(h);
                 Assert.Contains("Спасибо за регистрацию", h.Until("tap btnaccept", "Спасибо"));
                 Assert.StartsWith("== AuthPage", h.Run("tap OK"));
                 Assert.Single(h.Server.Collections["ContactCollection"], c => (string)c["Phone"] == "380931112244");
@@ -72,12 +77,7 @@ namespace beltenix.Tests
         {
             using (var h = new PhoneHarness())
             {
-                h.Run("tap Зарегистрироваться");
-                h.Run("type NameEntry Тарас Шевчук");
-                h.Run("type EmailEntry taras@mail.example");
-                h.Run("type PhoneEntry 380931112244");
-                h.Run("type PasswordEntry secret1");
-                h.Run("type RepeatPasswordEntry secret1");
+                FillSignUp(h);
                 h.Server.Collections.Remove(collection);
                 Assert.Contains("Произошла ошибка!", h.Until("tap btnaccept", "Произошла ошибка!", "Спасибо"));
             }
