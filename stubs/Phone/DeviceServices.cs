@@ -13,9 +13,9 @@ internal sealed class ReadHtmlService : IReadHtmlService
         {
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
             {
-                if (Directory.Exists(Path.Combine(dir.FullName, "002_beltenixDroid")))
+                if (Directory.Exists(Path.Combine(dir.FullName, "beltenixDroid")))
                 {
-                    return File.ReadAllText(Path.Combine(dir.FullName, "002_beltenixDroid", "Assets", fileName + "." + ofType));
+                    return File.ReadAllText(Path.Combine(dir.FullName, "beltenixDroid", "Assets", fileName + "." + ofType));
                 }
             }
         }
