@@ -358,15 +358,4 @@ namespace beltenix.Views
             Content = grid;
         }
     }
-
-    /// <summary>
-    /// The six service rows of NewCargoView.2.xaml, shown when the services panel opens.
-    /// </summary>
-    public partial class NewCargoServicesView : ContentView
-    {
-        public NewCargoServicesView()
-        {
-            InitializeComponent();
-        }
-    }
 }
