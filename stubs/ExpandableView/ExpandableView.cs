@@ -153,14 +153,4 @@ namespace Expandable
             StatusChanged?.Invoke(this, new StatusChangedEventArgs(expanding ? ExpandStatus.Expanded : ExpandStatus.Collapsed));
         }
     }
-
-    /// <summary>Named only by a style in NewCargoView.2.xaml, which needs these two properties to load.</summary>
-    public class Expander : ExpandableView
-    {
-        public static readonly BindableProperty HeaderPositionProperty =
-            BindableProperty.Create("HeaderPosition", typeof(int), typeof(Expander), 0);
-
-        public static readonly BindableProperty IsAnimatedProperty =
-            BindableProperty.Create("IsAnimated", typeof(bool), typeof(Expander), true);
-    }
 }
