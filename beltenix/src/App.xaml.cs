@@ -19,7 +19,7 @@ namespace beltenix
         public async static void SetProperties()
         {
             // The method returns to its caller before saving finishes.
-            await (Current as App).SavePropertiesAsync();
+            await Current.SavePropertiesAsync();
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace beltenix
             //The user is not logged in.
             if (CrossSettings.Current.GetValueOrDefault("User", "", null) == "")
             {
-                (Current as App).Properties["Connection"] = new Connection();
+                Current.Properties["Connection"] = new Connection();
                 MainPage = new NavigationPage(new AuthPage())
                 {
                     BackgroundColor = Color.GhostWhite,
@@ -55,18 +55,18 @@ namespace beltenix
                         // Malformed JSON throws here, and the catch below then stores a blank
                         // Connection, so a bad saved value does not stop start-up.
                         var conn = JsonConvert.DeserializeObject<Connection>(connectionFromSettings);
-                        (Current as App).Properties["Connection"] = new Connection(conn);
+                        Current.Properties["Connection"] = new Connection(conn);
                     }
                     else
                     {
-                        (Current as App).Properties["Connection"] = new Connection();
+                        Current.Properties["Connection"] = new Connection();
                     }
                 }
                 catch (Exception)
                 {
                     try
                     {
-                        (Current as App).Properties["Connection"] = new Connection();
+                        Current.Properties["Connection"] = new Connection();
                     }
                     catch (Exception)
                     {

@@ -80,7 +80,7 @@ namespace beltenix
         public static string bpmuser = "Supervisor";
         public static string bpmpassword = "<BPM_PASSWORD>";
 
-        public static string facebook = "https://m.me/examplecargo";
+        public static string messenger = "https://m.me/examplecargo";
         public static string telegram = "https://t.me/examplecargo_bot";
         public static string instagram = "https://www.instagram.com/examplecargo/";
         public static string fb = "https://www.facebook.com/examplecargo";

@@ -5,8 +5,8 @@ namespace beltenix
     /// </summary>
     public static class LocalizedString
     {
-        public static readonly string MyDrives = "Новый груз";
+        public static readonly string NewCargo = "Новый груз";
         public static readonly string INFOS_GOODS = "Информация о грузе";
-        public static readonly string DELIVERY_PREMIUM = "Способ доставки";
+        public static readonly string DELIVERY_METHOD = "Способ доставки";
     }
 }

@@ -42,12 +42,12 @@ namespace beltenix.Services
         {
             try
             {
-                var loginPath = login.Replace(" ", "").Replace("-", "").Replace("+", "").Replace("_", "").Replace("(", "").Replace(")", "");
-                if (loginPath.StartsWith("0"))
-                    loginPath = "38" + loginPath;
-                if (loginPath.StartsWith("8"))
-                    loginPath = "3" + loginPath;
-                var query = $"AccountCollection?$filter=(Code eq '{EscapeODataLiteral(loginPath)}' or Phone eq '{EscapeODataLiteral(login)}') and SxTrackPass eq '{EscapeODataLiteral(password)}' and Code ne ''";
+                var normalizedLogin = login.Replace(" ", "").Replace("-", "").Replace("+", "").Replace("_", "").Replace("(", "").Replace(")", "");
+                if (normalizedLogin.StartsWith("0"))
+                    normalizedLogin = "38" + normalizedLogin;
+                if (normalizedLogin.StartsWith("8"))
+                    normalizedLogin = "3" + normalizedLogin;
+                var query = $"AccountCollection?$filter=(Code eq '{EscapeODataLiteral(normalizedLogin)}' or Phone eq '{EscapeODataLiteral(login)}') and SxTrackPass eq '{EscapeODataLiteral(password)}' and Code ne ''";
                 var users = (await restService.GetAsync<BpmDataContainer<System.Collections.Generic.List<User>>>(query)).Data;
                 if (users.Result.Count == 0)
                     return false;

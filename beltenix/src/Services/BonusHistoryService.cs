@@ -20,8 +20,8 @@ namespace beltenix.Services
             {
                 var userId = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("User", "");
                 var query = $"SxHistiryLoyaltyCollection?$filter=SxAccount/Id eq guid'{userId}'&$expand=SxRequest,SxOperation,SxType";
-                var feedMetadata = (await restService.GetAsync<BpmDataContainer<System.Collections.Generic.List<Bonus>>>(query)).Data;
-                return feedMetadata.Result;
+                var data = (await restService.GetAsync<BpmDataContainer<System.Collections.Generic.List<Bonus>>>(query)).Data;
+                return data.Result;
             }
             catch (Exception)
             {

@@ -59,7 +59,7 @@ namespace beltenix.Services
                 var bpmCsrf = ((((Application.Current.Properties)["Connection"] as Connection)).Cookie).GetCookies(new Uri(Constants.authServiceUri))["BPMCSRF"].Value;
                 var userId = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("User", "");
                 var ownerId = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("Owner", "");
-                var obj = new
+                var requestBody = new
                 {
                     Name = cargoCreationRequest.Name,
                     SxCargoKindId = cargoCreationRequest.CargoKindId,
@@ -92,7 +92,7 @@ namespace beltenix.Services
                     { "Accept", "application/json;odata=verbose" },
                     { "DataServiceVersion", "1.0" }
                 };
-                var creationResponse = await restService.PostAsync<BpmContainer<Cargo>>($"SxRequestCollection", obj, headers);
+                var creationResponse = await restService.PostAsync<BpmContainer<Cargo>>($"SxRequestCollection", requestBody, headers);
                 return creationResponse.Data.Id.ToString();
             }
             catch (Exception)
@@ -106,7 +106,7 @@ namespace beltenix.Services
             try
             {
                 var bpmCsrf = ((((Application.Current.Properties)["Connection"] as Connection)).Cookie).GetCookies(new Uri(Constants.authServiceUri))["BPMCSRF"].Value;
-                var obj = new
+                var requestBody = new
                 {
                     Name = request.Name,
                     SxTransportKindId = request.TransportKindId,
@@ -132,7 +132,7 @@ namespace beltenix.Services
                     { "Accept", "application/json;odata=verbose" },
                     { "DataServiceVersion", "1.0" }
                 };
-                await restService.PutAsync($"SxRequestCollection(guid'{request.Id}')", obj, headers);
+                await restService.PutAsync($"SxRequestCollection(guid'{request.Id}')", requestBody, headers);
                 return true;
             }
             catch (Exception)

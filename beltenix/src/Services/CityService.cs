@@ -27,8 +27,8 @@ namespace beltenix.Services
                     filter = $"$filter=" + searchRequest + separator + branches;
 
                 var query = $"SxCityMeestCollection?{filter}&$orderby=Name&$skip={skip}&$top={take}&$expand=SxRegionMeest,SxStateMeest";
-                var feedMetadata = (await restService.GetAsync<BpmDataContainer<System.Collections.Generic.List<City>>>(query)).Data;
-                return feedMetadata.Result;
+                var data = (await restService.GetAsync<BpmDataContainer<System.Collections.Generic.List<City>>>(query)).Data;
+                return data.Result;
                 }
             catch (Exception)
             {
@@ -41,8 +41,8 @@ namespace beltenix.Services
             try
             {
                 var query = string.Format($"SxCityMeestCollection?$filter=Id eq guid'{cityId}' &$expand=SxRegionMeest,SxStateMeest");
-                var feedMetadata = (await restService.GetAsync<BpmDataContainer<List<City>>>(query)).Data;
-                return feedMetadata.Result.FirstOrDefault();
+                var data = (await restService.GetAsync<BpmDataContainer<List<City>>>(query)).Data;
+                return data.Result.FirstOrDefault();
             }
             catch (Exception)
             {

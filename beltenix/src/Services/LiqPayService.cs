@@ -22,8 +22,8 @@ namespace beltenix.Services
             var multiplierValue = 0.9725;
             if(multiplier != null)
             {                 
-                var result = double.TryParse(multiplier.Description?.Replace('.', Constants.separator), out var res);
-                multiplierValue = Math.Abs(res) > 0.001 ? res : 0.9725;
+                double.TryParse(multiplier.Description?.Replace('.', Constants.separator), out var parsedMultiplier);
+                multiplierValue = Math.Abs(parsedMultiplier) > 0.001 ? parsedMultiplier : 0.9725;
             }
             var request = new LiqPay.SDK.Dto.LiqPayRequest()
             {

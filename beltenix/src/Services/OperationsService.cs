@@ -44,17 +44,17 @@ namespace beltenix.Services
             var requestString =
                 $"SxOperationCollection?$filter=Id eq guid'{operationId}'&$expand=SxCashStatus,SxCurrency,SxRequest";
 
-            var operation = await LoadOperations(requestString);
+            var operations = await LoadOperations(requestString);
 
-            return operation.FirstOrDefault();
+            return operations.FirstOrDefault();
         }
 
         public async Task<List<Operation>> LoadOperations(string requestString)
         {
             try
             {
-                var tempContainer = await restService.GetAsync<BpmDataContainer<List<Operation>>>(requestString);
-                return tempContainer.Data.Result;
+                var response = await restService.GetAsync<BpmDataContainer<List<Operation>>>(requestString);
+                return response.Data.Result;
             }
             catch
             {

@@ -35,11 +35,11 @@ namespace beltenix.Services
         {
             Connection connection = Xamarin.Forms.Application.Current.Properties["Connection"] as Connection;
             var cookieContainer = connection.Cookie;
-            var rFileId = Guid.NewGuid();
+            var fileRecordId = Guid.NewGuid();
             XElement content = new XElement(
                 dsmd + "properties",
                 new XElement(ds + "SxRequestId", cargoRequestId),
-                new XElement(ds + "Id", rFileId.ToString()),
+                new XElement(ds + "Id", fileRecordId.ToString()),
                 new XElement(ds + "TypeId", "529BC2F8-0EE0-DF11-971B-001D60E938C6"),
                 new XElement(ds + "Name", fileName));
             XElement root = new XElement(
@@ -75,7 +75,7 @@ namespace beltenix.Services
 
                 if (resp.StatusCode == HttpStatusCode.Created)
                 {
-                    return rFileId;
+                    return fileRecordId;
                 }
             }
 

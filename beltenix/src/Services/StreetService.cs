@@ -25,7 +25,7 @@ namespace beltenix.Services
         #endregion
 
         #region Methods
-        public async Task<List<Street>> GetCities(string cityId, int take = 10, int skip = 0, string searchQuery = "")
+        public async Task<List<Street>> GetStreets(string cityId, int take = 10, int skip = 0, string searchQuery = "")
         {
             try
             {

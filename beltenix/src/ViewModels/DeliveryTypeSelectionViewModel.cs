@@ -189,7 +189,7 @@ namespace beltenix.ViewModels
 
         private async void SearchStreets(string query)
         {
-            var found = string.IsNullOrEmpty(query) || City == null ? null : await streetService.GetCities(City.Id.ToString(), searchQuery: query);
+            var found = string.IsNullOrEmpty(query) || City == null ? null : await streetService.GetStreets(City.Id.ToString(), searchQuery: query);
             if (query == StreetSearch)
                 Streets = found;
         }

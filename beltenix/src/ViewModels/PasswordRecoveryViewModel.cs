@@ -106,7 +106,7 @@ namespace beltenix.ViewModels
                     {
                         // This sends the SMS code. The step moves on only after the server accepts
                         // the reset request for this phone.
-                        if (await GetUserInfo())
+                        if (await RequestResetCode())
                         {
                             PassRecoveryCondition = EPassRecoveryConditions.EnterNewPass;
                         }
@@ -155,7 +155,7 @@ namespace beltenix.ViewModels
         /// Returns false when no user code exists for the phone, so an unknown number never gets a
         /// reset request.
         /// </summary>
-        async System.Threading.Tasks.Task<bool> GetUserInfo()
+        async System.Threading.Tasks.Task<bool> RequestResetCode()
         {
             string phone = CleanPhoneNumber();
             using (UserDialogs.Instance.Loading())

@@ -73,13 +73,13 @@ namespace beltenix.ViewModels
             base.OnAppearing(); 
             // Application.Current.Properties acts as an in-memory cache for the whole app. If a
             // list is cached, the server is not called on later appearances.
-            Application.Current.Properties.TryGetValue("RecipientList", out object res);
+            Application.Current.Properties.TryGetValue("RecipientList", out object cachedRecipients);
 
-            if (res != null)
+            if (cachedRecipients != null)
             {
                 // The cast assumes only a List<Recipient> is ever stored under this key, which
                 // GetRecipients ensures.
-                RecipientsList = (List<Recipient>)res;
+                RecipientsList = (List<Recipient>)cachedRecipients;
             }
             else
             {

@@ -39,9 +39,7 @@ namespace beltenix.Services.Rest
                     ThrowIfNotSuccess(response);
 
                     var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    var deserializedObject =  JsonConvert.DeserializeObject<T>(jsonString);
-
-                    return deserializedObject;
+                    return JsonConvert.DeserializeObject<T>(jsonString);
                 }
             }
         }
@@ -67,9 +65,7 @@ namespace beltenix.Services.Rest
                 {
                     ThrowIfNotSuccess(response);
                     var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    var deserializedObject = JsonConvert.DeserializeObject<T>(jsonString);
-
-                    return deserializedObject;
+                    return JsonConvert.DeserializeObject<T>(jsonString);
                 }
             }
         }
@@ -111,8 +107,6 @@ namespace beltenix.Services.Rest
                 });
                 var body = new StringContent(serializedRequestBody, Encoding.UTF8, "application/json");
 
-                #region assignment
-
                 var cancellationToken = CancellationToken.None;
                 using (var response = await client.PutAsync(requestUrl, body, cancellationToken))
                 {
@@ -122,8 +116,6 @@ namespace beltenix.Services.Rest
 
                     return;
                 }
-
-                #endregion
             }
         }
 
@@ -148,8 +140,6 @@ namespace beltenix.Services.Rest
             });
             var body = new StringContent(serializedRequestBody, Encoding.UTF8, "application/json");
 
-            #region assignment
-
             var cancellationToken = CancellationToken.None;
 
             using (var client = CreateHttpClient(DefaultHeaders(additionalHeaders)))
@@ -163,8 +153,6 @@ namespace beltenix.Services.Rest
                     return;
                 }
             }
-
-            #endregion
         }
 
         private async Task<T> PostAsync<T>(string resource, HttpContent content, CancellationToken cancellationToken, Dictionary<string, string> additionalHeaders = null)
@@ -178,9 +166,7 @@ namespace beltenix.Services.Rest
                     cancellationToken.ThrowIfCancellationRequested();
                     ThrowIfNotSuccess(response);
                     var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    var deserializedObject = JsonConvert.DeserializeObject<T>(jsonString);
-
-                    return deserializedObject;
+                    return JsonConvert.DeserializeObject<T>(jsonString);
                 }
             }
         }
@@ -199,9 +185,7 @@ namespace beltenix.Services.Rest
                     ThrowIfNotSuccess(response);
 
                     var jsonString = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    var deserializedObject = JsonConvert.DeserializeObject<T>(jsonString);
-
-                    return deserializedObject;
+                    return JsonConvert.DeserializeObject<T>(jsonString);
                 }
             }
         }
@@ -248,9 +232,7 @@ namespace beltenix.Services.Rest
         internal string GetRequestUrl(string host, string resource, Dictionary<string, string> parameters = null)
         {
             var queryParameters = BuildParametersString(parameters);
-            var result = host + resource + queryParameters;
-
-            return result;
+            return host + resource + queryParameters;
         }
 
         #endregion
