@@ -31,7 +31,7 @@ namespace beltenix.Views
             NavigationPage.SetHasNavigationBar(this, false);
         }
 
-        void phone2(object sender, EventArgs e)
+        void OnSignUpTapped(object sender, EventArgs e)
         {
             Navigation.PushAsync(new SignUpPage(), true);
         }
@@ -41,16 +41,16 @@ namespace beltenix.Views
 
         }
 
-        async void SignUp(object sender, EventArgs e)
+        async void SignIn(object sender, EventArgs e)
         {
-           await  Check();
+           await  SignInAsync();
         }
 
         /// <summary>
         /// Runs the whole sign-in inside one busy dialog; the outer catch turns a thrown login or
         /// navigation error into an error message.
         /// </summary>
-        async System.Threading.Tasks.Task Check()
+        async System.Threading.Tasks.Task SignInAsync()
         {
             try
             {

@@ -28,12 +28,12 @@ namespace beltenix.Views
         {
             try
             {
-                var cageCargo = itemTappedEventArgs.Item as Cargo;
+                var cargo = itemTappedEventArgs.Item as Cargo;
 
                 ((ListView) sender).SelectedItem = null;
-                await Navigation.PushAsync(new DetailsPage(cageCargo)
+                await Navigation.PushAsync(new DetailsPage(cargo)
                 {
-                    Title = cageCargo.SxNumber
+                    Title = cargo.SxNumber
                 });
             }
             catch (Exception)

@@ -35,15 +35,15 @@ namespace beltenix.Views
                     // would be rotated instead.
                     if (expandableViewSenderStackLayout.Children.FirstOrDefault(x => x.GetType() == typeof(Image)) is View expandableViewSenderImage)
                     {
-                        int double_value = -1;
+                        int angle = -1;
 
                         switch (e.Status)
                         {
                             case ExpandStatus.Collapsing:
-                                double_value = 180;
+                                angle = 180;
                                 break;
                             case ExpandStatus.Expanding:
-                                double_value = 0;
+                                angle = 0;
                                 break;
                             default:
                                 // Statuses other than Collapsing and Expanding leave the arrow
@@ -53,7 +53,7 @@ namespace beltenix.Views
 
                         // Angles are absolute, so Collapsing turns the arrow to 180 and Expanding
                         // turns it back to 0.
-                        await expandableViewSenderImage.RotateTo(double_value, 250, Easing.Linear);
+                        await expandableViewSenderImage.RotateTo(angle, 250, Easing.Linear);
                     }
                 }
             }

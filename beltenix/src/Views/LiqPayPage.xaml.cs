@@ -23,11 +23,11 @@ namespace beltenix.Views
         /// The parameterless constructor runs first, so the view model already exists and the casts
         /// below find it; the four values are copied onto it before the page is shown.
         /// </summary>
-        public LiqPayPageView(decimal amount, string paymentDescription, List<string> guid, Action<string> paymentFinishedAction):this()
+        public LiqPayPageView(decimal amount, string paymentDescription, List<string> paymentOperationIdentifiers, Action<string> paymentFinishedAction):this()
         {
             (BindingContext as LiqPayPageViewModel).Amount = amount;
             (BindingContext as LiqPayPageViewModel).PaymentDescription = paymentDescription;
-            (BindingContext as LiqPayPageViewModel).PaymentOperationIdentifiers = guid;
+            (BindingContext as LiqPayPageViewModel).PaymentOperationIdentifiers = paymentOperationIdentifiers;
             (BindingContext as LiqPayPageViewModel).FinishedPaymentAction = paymentFinishedAction;
         }
     }

@@ -15,7 +15,7 @@ namespace beltenix.Views
     public partial class NewCargoView : BaseContentPage
     {
         private NewCargoView ParentPage;
-        private TitledEntry titledEntryNumber, titledEntryGoodName, titledEntryWeight, titledEntryPrice, titledEntryVolume, titledEntryVacant;
+        private TitledEntry titledEntryNumber, titledEntryGoodName, titledEntryWeight, titledEntryPrice, titledEntryVolume, titledEntryAmountPlaces;
         private StackLayout ProductCategoryStackLayout, ProductStackLayout, DeliveryTypesStackLayout, RecipientsStackLayout, ServicesExpStackLayout;
         private ExpandableView ProductCategoryExpandableView, ProductExpandableView, DeliveryTypesExpandableView, RecipientsExpandableView, ServicesExpandableView;
         private Image ExpandArrowImage;
@@ -148,7 +148,7 @@ namespace beltenix.Views
             titledEntryWeight = CreateEntry("Вес, кг*", "Weight", calculatorConverter, true, BindingMode.Default);
             titledEntryPrice = CreateEntry("Стоимость, USD*", "Price", calculatorConverter, true, BindingMode.Default);
             titledEntryVolume = CreateEntry("Объем, м3*", "Volume", calculatorConverter, true, BindingMode.Default);
-            titledEntryVacant = CreateEntry("Количество мест, шт*", "AmountPlaces", null, true, BindingMode.OneWayToSource);
+            titledEntryAmountPlaces = CreateEntry("Количество мест, шт*", "AmountPlaces", null, true, BindingMode.OneWayToSource);
 
             var noteEntry = new TitledEntry { Opacity = 0.87 };
             noteEntry.SetValue(TitledEntry.FontSizeProperty, 14);
@@ -310,7 +310,7 @@ namespace beltenix.Views
                     CreateSeparator(),
                     titledEntryVolume,
                     CreateSeparator(),
-                    titledEntryVacant,
+                    titledEntryAmountPlaces,
                     CreateSeparator(),
                     noteLayout,
                     CreateSeparator(),

@@ -25,7 +25,7 @@ namespace beltenix.Views
                         // Collapse every other open section so at most one stays expanded; the
                         // sender is skipped so the section being opened is not immediately closed
                         // again.
-                        if (view.IsExpanded && (object)view != sender) {
+                        if (view.IsExpanded && view != sender) {
                             view.IsExpanded = false;
                         }
                     }

@@ -82,7 +82,7 @@ namespace beltenix.Views
             titledEntryPrice.Clear();
             titledEntryWeight.Clear();
             titledEntryVolume.Clear();
-            titledEntryVacant.Clear();
+            titledEntryAmountPlaces.Clear();
         }
 
         void OnBackNavigation(object sender, EventArgs e)

@@ -17,21 +17,21 @@ namespace beltenix.Views
     public sealed class RootPage : TabbedPage
     {
         private readonly OperationsService operationsService;
-        private readonly Page CargoPage = CreateNavigatableTab(new CargoPage());
-        private readonly Page CalculatorPage = CreateNavigatableTab(new CalcPage());
+        private readonly Page cargoTab = CreateNavigatableTab(new CargoPage());
+        private readonly Page calculatorTab = CreateNavigatableTab(new CalcPage());
 
-        private readonly Page OperationsPage =
+        private readonly Page operationsTab =
             CreateNavigatableTab(new FinancialOperationsView());
 
-        private readonly Page MiscellaneousPage =
+        private readonly Page miscellaneousTab =
             CreateNavigatableTab(new MiscellaneousPage());
 
         public RootPage()
         {
-            Children.Add(CargoPage);
-            Children.Add(CalculatorPage);
-            Children.Add(OperationsPage);
-            Children.Add(MiscellaneousPage);
+            Children.Add(cargoTab);
+            Children.Add(calculatorTab);
+            Children.Add(operationsTab);
+            Children.Add(miscellaneousTab);
 
             operationsService = new OperationsService();
             

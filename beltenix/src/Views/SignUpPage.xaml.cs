@@ -16,7 +16,7 @@ namespace beltenix.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SignUpPage : ContentPage
 	{
-        Guid Id;
+        Guid contactId;
 		public SignUpPage ()
 		{
 			InitializeComponent ();
@@ -27,9 +27,9 @@ namespace beltenix.Views
         {
             get
             {
-                string eml = @"[a-zA-Z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-zA-Z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-zA-Z0-9](?:[a-zA-Z0-9-]*[a-zA-Z0-9])?\.)+[a-zA-Z0-9](?:[a-zA-Z0-9-]*[a-zA-Z0-9])?";
-                string andr = "^(86(-?\\d{3})-?)?(\\d{3})(-?\\d{4})$";
-                string ios = "^(380(-?\\d{3})-?)?(\\d{3})(-?\\d{3})$";
+                string emailPattern = @"[a-zA-Z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-zA-Z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-zA-Z0-9](?:[a-zA-Z0-9-]*[a-zA-Z0-9])?\.)+[a-zA-Z0-9](?:[a-zA-Z0-9-]*[a-zA-Z0-9])?";
+                string chinaPhonePattern = "^(86(-?\\d{3})-?)?(\\d{3})(-?\\d{4})$";
+                string ukrainePhonePattern = "^(380(-?\\d{3})-?)?(\\d{3})(-?\\d{3})$";
                 if ((NameEntry.Text == "") || (PasswordEntry.Text == "") || (EmailEntry.Text == "") || (PhoneEntry.Text == "")||
                 (NameEntry.Text == null) || (PasswordEntry.Text == null) || (EmailEntry.Text == null) || (PhoneEntry.Text == null)
                 || (PasswordEntry.Text.Length < 6) || string.IsNullOrEmpty(RepeatPasswordEntry.Text))
@@ -38,9 +38,9 @@ namespace beltenix.Views
                 }
 
 
-                if (System.Text.RegularExpressions.Regex.IsMatch(EmailEntry.Text, eml))
+                if (System.Text.RegularExpressions.Regex.IsMatch(EmailEntry.Text, emailPattern))
                 {
-					if (System.Text.RegularExpressions.Regex.IsMatch(PhoneEntry.Text, andr) || System.Text.RegularExpressions.Regex.IsMatch(PhoneEntry.Text, ios))
+					if (System.Text.RegularExpressions.Regex.IsMatch(PhoneEntry.Text, chinaPhonePattern) || System.Text.RegularExpressions.Regex.IsMatch(PhoneEntry.Text, ukrainePhonePattern))
 					{
                         if (PasswordEntry.Text == RepeatPasswordEntry.Text)
                         {
@@ -54,7 +54,7 @@ namespace beltenix.Views
             }
         }
 
-        public void AddRequest()
+        public void AddContact()
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Constants.serverUri + "ContactCollection");
             request.Method = "POST";
@@ -63,10 +63,10 @@ namespace beltenix.Views
             request.ContentType = "application/atom+xml;type=entry";
             string csrfToken = (Application.Current.Properties["Connection"] as Connection).Cookie.GetCookies(new Uri(Constants.authServiceUri))["BPMCSRF"].Value;
             request.Headers["BPMCSRF"] = csrfToken;
-            request.BeginGetRequestStream(new AsyncCallback(addreqcallback), request);
+            request.BeginGetRequestStream(new AsyncCallback(WriteContactRequest), request);
         }
 
-		private async void addreqcallback (IAsyncResult asynchronousResult)
+		private async void WriteContactRequest (IAsyncResult asynchronousResult)
         {
             var properties = new XElement(Constants.dsmd + "properties",
                 new XElement(Constants.ds + "Name", NameEntry.Text),
@@ -93,10 +93,10 @@ namespace beltenix.Views
                 entry.WriteTo(writer);
             }
 
-            request.BeginGetResponse(new AsyncCallback(addrespcallback), request);
+            request.BeginGetResponse(new AsyncCallback(OnContactCreated), request);
 		}
 
-        private void addrespcallback (IAsyncResult asynchronousResult) {
+        private void OnContactCreated (IAsyncResult asynchronousResult) {
             try
             {
                 HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
@@ -106,7 +106,7 @@ namespace beltenix.Views
                     {
                         foreach (XElement el in XDocument.Load(((HttpWebResponse)response).GetResponseStream()).Descendants(Constants.atom + "entry"))
                         {
-                            Id = new Guid(el.Element(Constants.atom + "content").
+                            contactId = new Guid(el.Element(Constants.atom + "content").
                                                              Element(Constants.dsmd + "properties").
                                                              Element(Constants.ds + "Id").Value);
                         }
@@ -132,15 +132,15 @@ namespace beltenix.Views
                 request.ContentType = "application/atom+xml;type=entry";
                 string csrfToken = (Application.Current.Properties["Connection"] as Connection).Cookie.GetCookies(new Uri(Constants.authServiceUri))["BPMCSRF"].Value;
                 request.Headers["BPMCSRF"] = csrfToken;
-                request.BeginGetRequestStream(new AsyncCallback(addreqcallback2), request);
+                request.BeginGetRequestStream(new AsyncCallback(WriteAccountRequest), request);
             }
         }
 
-        private void addreqcallback2(IAsyncResult asynchronousResult)
+        private void WriteAccountRequest(IAsyncResult asynchronousResult)
         {
             var properties = new XElement(Constants.dsmd + "properties",
                 new XElement(Constants.ds + "Name", NameEntry.Text),
-                new XElement(Constants.ds + "PrimaryContactId", Id),
+                new XElement(Constants.ds + "PrimaryContactId", contactId),
                 new XElement(Constants.ds + "SxTrackPass", PasswordEntry.Text),
                 new XElement(Constants.ds + "TypeId", "8a6fe37e-56a6-48a0-841b-d8058d608baf"),
                 new XElement(Constants.ds + "SxClientTypeServiceId", "f2d8fe2b-8c89-4040-8231-cc44afee7e39"),
@@ -159,10 +159,10 @@ namespace beltenix.Views
                 entry.WriteTo(writer);
             }
 
-            request.BeginGetResponse(new AsyncCallback(Addrespcallback2), request);
+            request.BeginGetResponse(new AsyncCallback(OnAccountCreated), request);
         }
 
-        private void Addrespcallback2(IAsyncResult asynchronousResult)
+        private void OnAccountCreated(IAsyncResult asynchronousResult)
         {
             try
             {
@@ -213,7 +213,7 @@ namespace beltenix.Views
         {
             using (UserDialogs.Instance.Loading("Loading"))
             {
-                AddRequest();
+                AddContact();
             }
         }
     }
