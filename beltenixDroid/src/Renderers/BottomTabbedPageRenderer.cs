@@ -79,12 +79,11 @@ namespace beltenix.Droid.Renderers
         /// </summary>
         public virtual void OnTabReSelected(int position)
         {
-            RootPage masterDetailContainer = Element;
+            RootPage rootPage = Element;
             if (position == Element.Children.Count - 1 && isPageLoaded)
             {
-                masterDetailContainer.CurrentPage.Navigation.PopAsync();
+                rootPage.CurrentPage.Navigation.PopAsync();
             }
-            return;
         }
 
         protected override void Dispose(bool disposing)
@@ -161,7 +160,7 @@ namespace beltenix.Droid.Renderers
             int height = b - t;
             _bottomBar.Measure(MakeMeasureSpec(width, MeasureSpecMode.Exactly), MakeMeasureSpec(height, MeasureSpecMode.Exactly));
             _bottomBar.Layout(0, 0, width, height);
-            ((Xamarin.Forms.IPageController)Element).ContainerArea = new Rectangle(0, 0, Context.FromPixels(width), Context.FromPixels(_frameLayout.Height));
+            Element.ContainerArea = new Rectangle(0, 0, Context.FromPixels(width), Context.FromPixels(_frameLayout.Height));
             base.OnLayout(changed, l, t, r, b);
         }
 
@@ -171,12 +170,12 @@ namespace beltenix.Droid.Renderers
 
             if (e.NewElement != null)
             {
-                RootPage masterDetailContainer = e.NewElement;
+                RootPage rootPage = e.NewElement;
                 // The bar is built only once. A later element change only switches to that
                 // element's current page.
                 if (_bottomBar == null)
                 {
-                    _pageController = beltenix.Droid.Helpers.TabbedPage.PageController.Create(masterDetailContainer);
+                    _pageController = beltenix.Droid.Helpers.TabbedPage.PageController.Create(rootPage);
 
                     _frameLayout = new FrameLayout(Context)
                     {
@@ -204,9 +203,9 @@ namespace beltenix.Droid.Renderers
                     Element.CurrentPage = Element.Children[0];
                 }
 
-                if (masterDetailContainer.CurrentPage != null)
+                if (rootPage.CurrentPage != null)
                 {
-                    SwitchContent(masterDetailContainer.CurrentPage);
+                    SwitchContent(rootPage.CurrentPage);
                 }
             }
         }

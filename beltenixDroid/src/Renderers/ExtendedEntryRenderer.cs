@@ -70,7 +70,7 @@ namespace beltenix.Droid.Renderers
         {
             // API 21 and later tint the background through BackgroundTintList; older versions
             // recolor the background drawable with a color filter, where SrcAtop keeps its shape.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Control.BackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(color.ToAndroid());
                 return;

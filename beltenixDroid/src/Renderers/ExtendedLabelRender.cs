@@ -29,9 +29,8 @@ namespace beltenix.Droid.Renderers
             // The cast relies on this renderer being registered only for ExtendedLabel. A detached
             // renderer (no new element) has nothing to update.
             var label = (ExtendedLabel)Element;
-            var control = Control;
             if (label != null)
-                UpdateUi(label, control);
+                UpdateUi(label, Control);
         }
 
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -21,12 +21,12 @@ namespace beltenix.Droid.Helpers.TabbedPage
 
         public void SendAppearing()
         {
-            ((Xamarin.Forms.IPageController)page).SendAppearing();
+            page.SendAppearing();
         }
 
         public void SendDisappearing()
         {
-            ((Xamarin.Forms.IPageController)page).SendDisappearing();
+            page.SendDisappearing();
         }
     }
 }

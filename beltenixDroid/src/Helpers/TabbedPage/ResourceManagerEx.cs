@@ -10,15 +10,15 @@ namespace beltenix.Droid.Helpers.TabbedPage
         /// Folder and extension are dropped, so "icons/tab_home.png" looks up field tab_home; no
         /// match gives 0.
         /// </summary>
-        internal static int IdFromTitle(string title, System.Type type)
+        internal static int IdFromTitle(string fileName, System.Type type)
         {
-            var name = Path.GetFileNameWithoutExtension(title);
+            var name = Path.GetFileNameWithoutExtension(fileName);
             return GetId(type, name);
         }
 
-        private static int GetId(System.Type type, string propertyName)
+        private static int GetId(System.Type type, string fieldName)
         {
-            FieldInfo field = type.GetFields().Select(p => p).FirstOrDefault(p => p.Name == propertyName);
+            FieldInfo field = type.GetFields().FirstOrDefault(p => p.Name == fieldName);
             if (field != null)
                 return (int)field.GetValue(type);
             return 0;
